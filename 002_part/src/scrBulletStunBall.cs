@@ -1,0 +1,185 @@
+using UnityEngine;
+
+/// <summary>
+/// Projectile that explodes on first non-Player contact, pushes and scores nearby bodies, and stuns
+/// patrolling units within freezeRadius without placing a mesh.
+/// </summary>
+public class scrBulletStunBall : scrProjectile
+{
+    protected Vector3 originScale;
+    protected bool didDetonate;
+    protected float originY;
+
+    public bool environmental;
+    public scrParticleEffectManager freezeEffect;
+    public GameObject freezeMesh;
+    public float freezeRadius, freezeDuration;
+    private float spinRot;
+
+    void Start()
+    {
+        originScale = transform.localScale;
+        originY = transform.position.y;
+        MyStart();
+    }
+
+    public override void Shoot()
+    {
+        // Torque is taken from the launch facing before that facing is replaced by a random one on
+        // the next line.
+        rigidbody.AddTorque((Vector3.Cross(transform.forward, transform.up) * (-20)));
+        transform.forward = Random.onUnitSphere;
+        MyShoot();
+    }
+
+    void Update()
+    {
+        MyUpdate();
+    }
+
+    void OnCollisionEnter(Collision other)
+    {
+        DoSomething(other.gameObject);
+    }
+
+    void OnTriggerEnter(Collider other)
+    {
+        DoSomething(other.gameObject);
+    }
+
+    private void DoSomething(GameObject other)
+    {
+        didDetonate = false;
+        if (other.tag != "Player")
+        {
+            if (!environmental)
+                dying = true;
+
+            if (other.GetComponent<scrPowerUp>() != null)
+            {
+                if (!hasHitTarget)
+                {
+                    if (weapon != null)
+                        weapon.WeaponHit();
+                    hasHitTarget = true;
+                }
+            }
+
+            scrCrumble3 crumb;
+            if ((crumb = other.GetComponent("scrCrumble3") as scrCrumble3) != null)
+            {
+                int points = crumb.doCollision(rigidbody.velocity.magnitude, collider.bounds.center, tower, tower.floater, puType);
+                if (points > 0)
+                {
+                    if (tower == crumb.tower)
+                        points = -points / 2;
+                    else
+                        points *= 2;
+                    points = tower.AddPoints(points, 1);
+                    if (points > 0)
+                    {
+                        tower.floater.NewScoreFloater(transform.position, points, tower.orbitCam.gameCamera);
+                    }
+
+                    didDetonate = true;
+                    if (crumb.surfaceSound == SurfaceSoundType.ss_Rock)
+                        soundFx.PlaySFX(1);
+                    else if (crumb.surfaceSound == SurfaceSoundType.ss_Wood)
+                        soundFx.PlaySFX(2);
+                    else if (crumb.surfaceSound == SurfaceSoundType.ss_Explosive)
+                        soundFx.PlaySFX(3);
+                }
+            }
+
+            // Blast effects run once; later contacts still score the touched piece but skip this
+            // block.
+            if (!detonated && !environmental)
+            {
+                soundFx.PlaySFX(0);
+                detonated = true;
+
+                GameObject go = Instantiate(explosionEmitter.gameObject) as GameObject;
+                go.transform.position = transform.position;
+                go.active = true;
+                go.particleEmitter.Emit(50);
+
+                float modTo = 1;
+                Vector3 v3Center = transform.position;
+                if (hitEffect != null)
+                {
+                    scrParticleEffect effect = hitEffect.GetFreeEffect();
+                    effect.gameObject.active = true;
+                    effect.targetPos = transform.position;
+                    effect.TriggerEffect(gameObject);
+                }
+
+                Collider[] colliders = Physics.OverlapSphere(v3Center, explosionRadius * modTo);
+                foreach (Collider c in colliders)
+                {
+                    if (!c)
+                        continue;
+
+                    if ((crumb = c.gameObject.GetComponent("scrCrumble3") as scrCrumble3) != null)
+                    {
+                        int points = crumb.doCollision(power * modTo, tower, tower.floater, puType);
+                        if (points > 0)
+                        {
+                            if (tower == crumb.tower)
+                                points = -points / 2;
+                            else
+                                points *= 2;
+                            points = tower.AddPoints(points, 1);
+                            if (points > 0)
+                            {
+                                tower.floater.NewScoreFloater(transform.position, points, tower.orbitCam.gameCamera);
+                            }
+                        }
+                        didDetonate = true;
+                    }
+
+                    if (c.rigidbody)
+                    {
+                        // Upward modifier 3 lifts bodies as well as pushing them out.
+                        c.rigidbody.AddExplosionForce(power * modTo, v3Center, explosionRadius * modTo, 3);
+                    }
+                }
+
+                colliders = Physics.OverlapSphere(v3Center, freezeRadius);
+                Interaction_Patrol patrol;
+                foreach (Collider c in colliders)
+                {
+                    if (!c)
+                        continue;
+
+                    if (c.rigidbody)
+                    {
+                        if ((patrol = c.gameObject.GetComponent("Interaction_Patrol") as Interaction_Patrol) != null)
+                        {
+                            // Pauses now and queues the resume after freezeDuration.
+                            patrol.PausePatrol(true);
+                            patrol.PausePatrolDelayed(false, freezeDuration);
+
+                            if (freezeEffect != null)
+                            {
+                                scrParticleEffect effect = freezeEffect.GetFreeEffect();
+                                effect.gameObject.active = true;
+                                // Effect is placed on the stunned unit, not the blast centre.
+                                effect.targetPos = c.transform.position;
+                                effect.TriggerEffect(gameObject);
+                            }
+                        }
+                    }
+                }
+            }
+            // Removed straight after any non-Player contact, detonated or not.
+            gameObject.SetActiveRecursively(false);
+            Destroy(gameObject, 1.0f);
+        }
+
+        if (didDetonate && !hasHitTarget && weapon != null)
+        {
+            weapon.WeaponHit();
+            hasHitTarget = true;
+        }
+    }
+}

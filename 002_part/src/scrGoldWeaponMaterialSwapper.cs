@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Puts one material into chosen material slots of this object's renderer.
+/// </summary>
+public class scrGoldWeaponMaterialSwapper : MonoBehaviour {
+	public int[] swapThisMaterialIndex;
+	public Material toThisMaterial;
+
+	void Start () {
+	
+	}
+	
+	public void Swap () {
+		MeshRenderer thisRenderer = GetComponent<MeshRenderer>();
+		
+		if (thisRenderer != null) {		
+			// The materials property gives back an array, so the swapped slots only take effect
+			// once the array is assigned back below. Every index must be within the renderer's
+			// material count.
+			Material[] matObj = thisRenderer.materials;
+			foreach( int i in swapThisMaterialIndex) {
+				matObj[i] = toThisMaterial;
+			}
+			
+			thisRenderer.materials = matObj;
+		}
+	}
+}
