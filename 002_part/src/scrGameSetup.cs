@@ -742,7 +742,7 @@ public class scrGameSetup : MonoBehaviour {
 	}
 	
 	private void ReselectCampaign() {
-		string selectCampaign = string.Empty;
+		string selectCampaign = PlayerPrefs.GetString("lastCampaignSelected", string.Empty);
 		
 		if (selectCampaign == string.Empty) {
 			panelManager.BringIn(mainMenu);
