@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// A breakable piece. A hit of at least strength takes one life for each whole strength in its force,
 /// up to the lives left, so a force many times the strength takes them all at once. Each life taken is
-/// worth points, which the hit returns for its shooter to score.
+/// worth points, which the hit returns for its shooter to score. A piece with no lives left crumbles:
+/// it no longer stops shots.
 /// </summary>
 public class scrCrumble3 : MonoBehaviour {
 	public int lives = 1;
@@ -22,6 +23,9 @@ public class scrCrumble3 : MonoBehaviour {
 		}
 		int taken = Mathf.Min(lives, Mathf.FloorToInt(force / strength));
 		lives -= taken;
+		if (lives == 0 && collider != null) {
+			collider.enabled = false;
+		}
 		return taken * points;
 	}
 }
