@@ -210,7 +210,7 @@ public static class Scenes
 		levels[0].nextLevel = levels[1];
 		UIScrollList paidLevels = LevelList("Campaign2_Levels");
 		LevelButton(paidLevels, "Level 3", "The Return", false);
-		freeCampaign = Campaign("The Siege", "", levelList.transform.parent.GetComponent<UIPanel>());
+		freeCampaign = Campaign("The Border", "", levelList.transform.parent.GetComponent<UIPanel>());
 		freeCampaign.levels = levels;
 		paidCampaign = Campaign("The Return", "campaign2.purchased", paidLevels.transform.parent.GetComponent<UIPanel>());
 		paidCampaign.levels = new[] { paidLevels.sceneItems[0].GetComponent<scrGameLevelData>() };
