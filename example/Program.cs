@@ -35,7 +35,7 @@ public static class Program
 		Say("choose 'The Return'", "(no purchase saved: stays locked)");
 		Scenes.campaignList.ScrollPosition = 0f;
 		Scenes.setup.ChooseCampaign();
-		Say("choose 'The Siege'", "");
+		Say("choose 'The Border'", "");
 		PrintLevels();
 
 		Scenes.levelList.ScrollPosition = 0f;
