@@ -349,6 +349,7 @@ public static class Scenes
 		{
 			Catapult(enemy);
 			Blocks(home, blocks);
+			home.control.transform.localPosition = enemy.control.transform.localPosition = new Vector3(0f, 3f, 0f);
 		}
 		else enemy.cannotWin = true;
 		layout.teams = new[] { home, enemy };
