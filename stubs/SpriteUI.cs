@@ -168,9 +168,10 @@ public class UIScrollList : MonoBehaviour
 		return item;
 	}
 
+	/// <summary>Selects the item at that place; outside the list nothing is selected.</summary>
 	public void SetSelectedItem(int index)
 	{
-		selected = items[index];
+		selected = index >= 0 && index < items.Count ? items[index] : null;
 	}
 
 	/// <summary>Lays the items out top to bottom over the viewable height.</summary>
