@@ -64,11 +64,9 @@ namespace UnityEngine
 
 	public class ParticleEmitter : Component
 	{
-		public bool emit;
 		int count;
 		public int particleCount { get { return count; } }
 		public void Emit(int n) { count += n; }
-		public void ClearParticles() { count = 0; }
 	}
 
 	public class GUIText : Behaviour
@@ -107,7 +105,6 @@ namespace UnityEngine
 			if (this.clip == null) this.clip = clip;
 		}
 
-		public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
 		/// <summary>Plays the default clip.</summary>
@@ -128,8 +125,6 @@ namespace UnityEngine
 			state.enabled = true;
 			return true;
 		}
-
-		public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
 
 		internal void Advance(float dt) { foreach (AnimationState s in states.Values) if (s.enabled) s.time += dt * s.speed; }
 
@@ -154,7 +149,6 @@ namespace UnityEngine
 		bool playing;
 		public bool isPlaying { get { return playing; } }
 		public void Play() { playing = clip != null; }
-		public void Stop() { playing = false; }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
 	}
 }

@@ -251,7 +251,6 @@ namespace UnityEngine
 				position = world;
 			}
 		}
-		public int childCount { get { return children.Count; } }
 
 		/// <summary>A child by name or path ("a/b"), inactive children included.</summary>
 		public Transform Find(string path)

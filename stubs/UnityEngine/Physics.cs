@@ -63,18 +63,13 @@ namespace UnityEngine
 	public class Collision
 	{
 		public Collider collider;
-		public Rigidbody rigidbody;
-		public Vector3 relativeVelocity;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public static class Physics
@@ -133,14 +128,7 @@ namespace UnityEngine
 		static void Send(Collider to, Collider other, string message, bool collision)
 		{
 			if (!to || !other || !to.gameObject.activeSelf) return;
-			object arg = other;
-			if (collision)
-			{
-				Rigidbody mine = to.attachedRigidbody, theirs = other.attachedRigidbody;
-				Vector3 v = (theirs ? theirs.velocity : Vector3.zero) - (mine ? mine.velocity : Vector3.zero);
-				arg = new Collision { collider = other, rigidbody = theirs, relativeVelocity = v };
-			}
-			to.gameObject.SendMessage(message, arg);
+			to.gameObject.SendMessage(message, collision ? new Collision { collider = other } : (object)other);
 		}
 
 		/// <summary>Colliders whose boxes reach within the radius of the position.</summary>
@@ -163,7 +151,7 @@ namespace UnityEngine
 				if (t < 0f || t > best) continue;
 				best = t;
 				hit = true;
-				hitInfo = new RaycastHit { point = origin + dir * t, distance = t, collider = c };
+				hitInfo = new RaycastHit { point = origin + dir * t, collider = c };
 			}
 			return hit;
 		}

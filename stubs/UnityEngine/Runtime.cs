@@ -10,13 +10,11 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 
 		internal static void Advance(float seconds)
 		{
-			frameCount++;
 			realtimeSinceStartup += seconds;
 			deltaTime = seconds * scale;
 			time += deltaTime;
@@ -26,7 +24,6 @@ namespace UnityEngine
 		{
 			scale = 1f;
 			time = deltaTime = realtimeSinceStartup = 0f;
-			frameCount = 0;
 			fixedDeltaTime = 0.02f;
 		}
 	}
@@ -95,7 +92,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.log.WriteLine(message); }
-		public static void LogWarning(object message) { EngineHost.log.WriteLine("warning: " + message); }
 		public static void LogError(object message) { EngineHost.log.WriteLine("error: " + message); }
 	}
 
