@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -83,6 +84,14 @@ public class ControllerTests : GameTest
 		GameObject.Find("GKController").SendMessage(method, text);
 	}
 
+	// The list's item texts, read by selecting each place in turn.
+	static string[] Listed(UIScrollList list)
+	{
+		List<string> texts = new List<string>();
+		for (list.SetSelectedItem(0); list.SelectedItem != null; list.SetSelectedItem(texts.Count)) texts.Add(list.SelectedItem.Text);
+		return texts.ToArray();
+	}
+
 	static void Assign(GKController host, int player)
 	{
 		host.ShowControllerList(player);
@@ -130,10 +139,11 @@ public class ControllerTests : GameTest
 		GameKitManager.RaisePeerConnected("c2");
 		Deliver("recvPlayerDetails", "Ann,0");
 		host.ShowControllerList(1);
-		Assert.Equal(2, host.ddlControllers.Count);
 		Assert.Equal(Color.red, host.ddlControllers.SelectedItem.renderer.material.color);
+		Assert.Equal(new[] { "1", "2" }, Listed(host.ddlControllers));
+		host.ddlControllers.SetSelectedItem(0);
 		host.SetPlayerController(1);
-		Assert.Equal(0, host.ddlControllers.Count);
+		Assert.Empty(Listed(host.ddlControllers));
 		Assert.Equal("1", host.playerControlIcons[1].Text);
 		Assert.Equal(Color.red, host.playerControlIcons[1].color);
 		Assert.Equal("Ann", host.remotes[1].playerLabel.Text);
@@ -148,6 +158,34 @@ public class ControllerTests : GameTest
 		Assert.Equal(Color.grey, host.playerControlIcons[1].color);
 		Assert.Equal("Player", host.remotes[1].playerLabel.Text);
 		Assert.Equal("2", host.playerControlIcons[2].Text);
+	}
+
+	[Fact]
+	public void AnUnassignedControllerLeavingTouchesNoPlayerIconAndFreesItsSlot()
+	{
+		GKController_MangaMechs host = Mechs(true);
+		host.playerControlIcons = host.playerControlIcons.Take(3).ToArray();
+		for (int i = 0; i < 4; i++) GameKitManager.RaisePeerConnected("c" + i);
+		host.ShowControllerList(2);
+		host.ddlControllers.SetSelectedItem(1);
+		host.SetPlayerController(2);
+		GameKitManager.RaisePeerDisconnected("c2");
+		Assert.Equal("2", host.playerControlIcons[2].Text);
+		GameKitManager.RaisePeerDisconnected("c3");
+		GameKitManager.RaisePeerConnected("c4");
+		GameKitManager.RaisePeerConnected("c5");
+		Assert.Equal("host,3", Last.text);
+	}
+
+	[Fact]
+	public void TheListOffersEveryConnectedControllerWhateverItsSlot()
+	{
+		GKController_MangaMechs host = Mechs(true);
+		host.uniqueControllers = true;
+		for (int i = 1; i <= 3; i++) GameKitManager.RaisePeerConnected("c" + i);
+		GameKitManager.RaisePeerDisconnected("c1");
+		host.ShowControllerList(0);
+		Assert.Equal(new[] { "2", "3" }, Listed(host.ddlControllers));
 	}
 
 	[Fact]

@@ -102,11 +102,8 @@ public class GKController : MonoBehaviour
 		protected void ClearController (int idx)
 		{
 				if (iAmServer) {
-						if(playerControllers [idx] == -1)
+						if(playerControllers [idx] != -1)
 						{
-								playerControlIcons [idx].SetColor (Color.grey);
-								playerControlIcons [idx].Text = "-";
-						}else{
 						playerControlIcons [playerControllers [idx]].SetColor (Color.grey);
 						playerControlIcons [playerControllers [idx]].Text = "-";
 						}
@@ -142,8 +139,9 @@ public class GKController : MonoBehaviour
 		public void ShowControllerList (int idx)
 		{
 				int numController = peerControllerMap.Count;
-				for(int i=0;i<numController;i++)
+				for(int i=0;i<numControllers;i++)
 				{	
+						if (activeControllers [i] == -1) continue;
 						if (uniqueControllers) {
 								if ((activeControllers [i] == 0) || (idx == playerControllers [i])) {
 										// if the controller is not active or active on the player
