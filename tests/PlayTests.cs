@@ -202,7 +202,7 @@ public class PlayTests : GameTest
 	public void BulletBlastRunsOncePerShotAndNeverForEnvironmentalShots()
 	{
 		scrCrumble3 a = null, b = null, c = null;
-		Field<scrBullet>(null, () => { a = Piece(foe, 20f); b = Piece(foe, 21.2f, 0.3f); c = Piece(foe, 16f); });
+		Field<scrBullet>(null, () => { a = Piece(foe, 20f); b = Piece(foe, 19.9f, 0.2f); c = Piece(foe, 16f); });
 		Shoot(a);
 		Assert.Equal(new[] { 0, 0, 40, 1 }, new[] { a.lives, b.lives, home.GetScore(), Count(typeof(ParticleEmitter)) });
 		((scrBullet)gun.projectile).environmental = true;
@@ -257,14 +257,15 @@ public class PlayTests : GameTest
 	{
 		scrCrumble3 a = null, wall = null;
 		Interaction_Patrol enemy = null, own = null;
-		Field<scrBulletGreenDOT>(p => { p.tickLength = 0.2f; p.damageChance = 1f; p.damageRadius = 10f; }, () =>
+		Field<scrBulletGreenDOT>(p => p.damageChance = 1f, () =>
 		{
 			a = Piece(foe, 20f);
 			enemy = Unit("", 22f, 5, foe);
 			own = Unit("", 24f, 5, home);
 			wall = Piece(foe, 22f, 3f, 5);
+			Box<BoxCollider>(null, "Ground", 20f, -0.5f).size = new Vector3(40f, 1f, 40f);
 		});
-		Shoot(a, 2f);
+		Shoot(a, 9f);
 		Assert.Equal(new[] { 0, 2, 2, 5 }, Array.ConvertAll(new Component[] { a, enemy, own, wall }, Lives));
 		Assert.Equal(20 + 60 - 15, home.GetScore());
 		Assert.Equal(0, Count(typeof(scrBulletGreenDOT)));
@@ -291,6 +292,7 @@ public class PlayTests : GameTest
 		Transform[] patches = Array.FindAll((Transform[])Object.FindObjectsOfType(typeof(Transform)), t => t.name == "Patch(Clone)");
 		Assert.Equal(5, patches.Length);
 		Assert.All(patches, t => Assert.Equal(0f, t.position.y, 3));
+		Piece(null, shell.transform.position.x - 0.7f, shell.transform.position.y + 1f).rigidbody.isKinematic = false;
 		EngineHost.Run(2f);
 		Assert.Equal(6 - 2 - 3, Lives(enemy));
 		Assert.True(shell == null);
@@ -383,16 +385,27 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
-	public void DeadBossSinksInTheLastTwoOfItsEightSeconds()
+	public void DeadBossSinksInTheLastTwoOfItsEightSecondsAndOnlyThenCountsAsGone()
 	{
 		scrBossController boss = null;
-		Field<scrBullet>(null, () => boss = Boss<scrBossController>(20f, 1, out _));
+		Field<scrBullet>(null, () =>
+		{
+			boss = Boss<scrBossController>(20f, 1, out _);
+			home.levelControl = Scenes.Add<scrLevelControlBase>(null, "Control");
+			home.levelControl.units = new[] { boss.GetComponent<Interaction_Patrol>() };
+		});
+		GameLevelData gld = Data();
+		gld.destroyUnits = true;
+		gld.startAmmo = 9;
+		home.Init(gld, 0);
 		Shoot(boss, 1.5f);
 		Assert.True(boss.animation.IsPlaying("death"));
 		EngineHost.Run(5.8f);
 		Assert.Equal(1f, boss.transform.position.y, 3);
+		Assert.False(home.CheckForFinish());
 		EngineHost.Run(2.2f);
 		Assert.Equal(-3f, boss.transform.position.y, 1);
+		Assert.True(home.CheckForFinish());
 		EngineHost.Run(1f);
 		Assert.Equal(-3f, boss.transform.position.y, 1);
 	}
@@ -541,7 +554,8 @@ public class PlayTests : GameTest
 			flag = Zone<scrTriggerCaptureItem>(null, 1f);
 			flag.tagName = "Orc";
 			flag.item = Scenes.Make(flag.transform, "Mesh");
-			goal = Box<scrTriggerCaptureItemReturned>(null, "Goal", 8f).gameObject;
+			goal = Zone<scrTriggerCaptureItemReturned>(null, 1f).gameObject;
+			goal.transform.position = new Vector3(8f, 1f, 0f);
 			team = Scenes.Add<scrTowerBehaviour>(null, "Team");
 			team.captureItem = flag;
 		});

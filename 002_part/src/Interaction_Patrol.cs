@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// A unit's fight state. Attack makes it strike its target's crumble with m_attackChance once a second
 /// until the target is down; a paused (frozen, stunned, dancing) unit does not strike. When its own
-/// crumble is down it drops the item it carries and reports its death to the level controller.
+/// crumble is down it drops the item it carries and reports its death to the level controller, unless a boss
+/// script on it reports that after its death plays out.
 /// </summary>
 public class Interaction_Patrol : MonoBehaviour {
 	public scrLevelControlBase m_controlBase;
@@ -33,7 +34,7 @@ public class Interaction_Patrol : MonoBehaviour {
 				hasItem = false;
 				captureItem.ItemDropped();
 			}
-			if (m_controlBase != null) {
+			if (m_controlBase != null && GetComponent<scrBossController>() == null && GetComponent<scrBossController_Android>() == null) {
 				m_controlBase.UnitDied(this);
 			}
 			return;

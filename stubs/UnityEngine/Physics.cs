@@ -1,5 +1,5 @@
-// Stand-in for the game engine (not rebuilt): simple physics. Bodies move by velocity and gravity with no
-// collision response; overlapping boxes raise trigger and collision messages; sphere and ray queries.
+// Stand-in for the game engine (not rebuilt): simple physics. Bodies move by velocity and gravity and stop
+// on what does not move; overlapping boxes raise trigger and collision messages; sphere and ray queries.
 using System;
 using System.Collections.Generic;
 
@@ -15,6 +15,7 @@ namespace UnityEngine
 		public bool useGravity = true;
 		public bool isKinematic;
 		Vector3 pushes;
+		internal bool resting;
 
 		/// <summary>Changes the velocity at the next physics step; a plain force acts over that step.</summary>
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -39,11 +40,12 @@ namespace UnityEngine
 		{
 			if (!isKinematic)
 			{
-				if (useGravity) velocity += Physics.gravity * dt;
+				if (useGravity && !resting) velocity += Physics.gravity * dt;
 				velocity += pushes;
 				transform.position += velocity * dt;
 			}
 			pushes = Vector3.zero;
+			resting = false;
 		}
 	}
 
@@ -54,7 +56,7 @@ namespace UnityEngine
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
-		public Bounds bounds { get { return new Bounds(transform.position + center, size); } }
+		public Bounds bounds { get { return new Bounds(transform.position + Vector3.Scale(center, transform.localScale), Vector3.Scale(size, transform.localScale)); } }
 		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 	}
 
@@ -87,12 +89,13 @@ namespace UnityEngine
 		{
 			List<Collider> all = new List<Collider>();
 			foreach (GameObject go in EngineHost.SceneObjects())
-				if (go.activeSelf) foreach (Collider c in go.GetComponents<Collider>()) if (c.enabled) all.Add(c);
+				if (go.activeSelf) foreach (Collider c in go.GetComponents<Collider>()) if (c.enabled && c.bounds.size != Vector3.zero) all.Add(c);
 			return all;
 		}
 
 		/// <summary>Moves the bodies, then sends OnTriggerEnter (then OnTriggerStay) where either of two
-		/// touching colliders is a trigger, else OnCollisionEnter once, when one of them has a body.</summary>
+		/// touching colliders is a trigger, else OnCollisionEnter once, when one of them has a body. A moving
+		/// body stops where it first touches a collider that does not move, and rests while it touches one.</summary>
 		internal static void Simulate(float dt)
 		{
 			foreach (GameObject go in EngineHost.SceneObjects())
@@ -114,9 +117,15 @@ namespace UnityEngine
 					contacts[key] = true;
 					if (trigger) Contact(a, b, known ? "OnTriggerStay" : "OnTriggerEnter");
 					else if (!known) Contact(a, b, "OnCollisionEnter");
+					Rigidbody mover = Moving(ra) && !Moving(rb) ? ra : Moving(rb) && !Moving(ra) ? rb : null;
+					if (trigger || !mover) continue;
+					if (!known) mover.velocity = Vector3.zero;
+					mover.resting = true;
 				}
 			foreach (long key in new List<long>(contacts.Keys)) if (!touching.Contains(key)) contacts.Remove(key);
 		}
+
+		static bool Moving(Rigidbody body) { return body != null && !body.isKinematic; }
 
 		static void Contact(Collider a, Collider b, string message)
 		{
