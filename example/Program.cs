@@ -65,7 +65,7 @@ public static class Program
 		Transform score = Scenes.scoreSingle.transform;
 		foreach (string label in new[] { "score", "accuracy", "accuracy bonus", "time", "time bonus", "aim multiplier", "total", "coin amount" })
 			Console.WriteLine("    " + label + ": " + Text(score, "player/player 1 " + label));
-		Console.WriteLine("    " + Text(score, "Headings/aimassist") + "; new highscore shown: " + !score.Find("player/player 1 highscore").GetComponent<SpriteText>().IsHidden()
+		Console.WriteLine("    " + Text(score, "Headings/aimassist") + "; new highscore shown: " + score.Find("player/player 1 highscore").renderer.enabled
 			+ "; stars: " + Stars(score, "player/") + "; coins saved: " + PlayerPrefs.GetInt("coins", 0));
 
 		EngineHost.Run(6f, Frame);
@@ -78,7 +78,7 @@ public static class Program
 
 	static void Say(string step, string note)
 	{
-		UIPanel panel = Scenes.menus.CurrentPanel;
+		UIPanel panel = Array.Find(Scenes.menus.GetComponentsInChildren<UIPanel>(true), p => p.gameObject.active);
 		Console.WriteLine("> " + step + ": panel '" + (panel != null ? panel.name : "none") + "' " + note);
 	}
 

@@ -36,18 +36,17 @@ public static class GameCenterBinding
 public static class iCloudBinding
 {
 	public static bool available;
-	public static int synchronizations;
 	public static readonly Dictionary<string, object> store = new Dictionary<string, object>();
 
 	static iCloudBinding()
 	{
-		EngineHost.resetting += () => { available = false; synchronizations = 0; store.Clear(); };
+		EngineHost.resetting += () => { available = false; store.Clear(); };
 	}
 
 	public static bool isiCloudAvailable() { return available; }
 	public static void setInt(int value, string key) { store[key] = value; }
 	public static void setString(string value, string key) { store[key] = value; }
-	public static void synchronize() { synchronizations++; }
+	public static void synchronize() { }
 }
 
 public static class EtceteraBinding
@@ -72,15 +71,8 @@ public static class EtceteraAndroid
 {
 	public enum ScalingMode { None, AspectFit, AspectFill, Fill }
 
-	public static bool progressDialogUp;
-
-	static EtceteraAndroid()
-	{
-		EngineHost.resetting += () => progressDialogUp = false;
-	}
-
-	public static void showProgressDialog(string title, string message) { progressDialogUp = true; Debug.Log("[progress] " + message); }
-	public static void hideProgressDialog() { progressDialogUp = false; Debug.Log("[progress done]"); }
+	public static void showProgressDialog(string title, string message) { Debug.Log("[progress] " + message); }
+	public static void hideProgressDialog() { Debug.Log("[progress done]"); }
 	public static void playMovie(string pathOrUrl, uint bgColor, bool showControls, ScalingMode scalingMode, bool closeOnTouch)
 	{
 		Debug.Log("[movie] " + pathOrUrl);
@@ -152,7 +144,6 @@ public static class GameKitBinding
 	{
 		public string[] peers;
 		public string objectName, method, text;
-		public bool reliable;
 	}
 
 	public static string localPeerId = "host";
@@ -173,6 +164,6 @@ public static class GameKitBinding
 
 	public static void sendMessageToPeers(string[] peerIds, string objectName, string methodName, string param, bool reliably)
 	{
-		sent.Add(new Message { peers = peerIds, objectName = objectName, method = methodName, text = param, reliable = reliably });
+		sent.Add(new Message { peers = peerIds, objectName = objectName, method = methodName, text = param });
 	}
 }

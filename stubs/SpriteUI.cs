@@ -6,13 +6,8 @@ using UnityEngine;
 [RequireComponent(typeof(MeshRenderer))]
 public class SpriteBase : MonoBehaviour
 {
-	protected bool hidden;
-
-	public bool IsHidden() { return hidden; }
-
 	public void Hide(bool tf)
 	{
-		hidden = tf;
 		renderer.enabled = !tf;
 	}
 }
@@ -66,10 +61,7 @@ public class UIStateToggleBtn : UIButton
 	public string StateName { get { return states[state]; } }
 }
 
-public class UIProgressBar : SpriteBase
-{
-	public float Value;
-}
+public class UIProgressBar : SpriteBase { }
 
 public class UISlider : MonoBehaviour
 {
@@ -87,8 +79,6 @@ public class UIPanel : MonoBehaviour
 public class UIPanelManager : MonoBehaviour
 {
 	protected UIPanel current;
-
-	public UIPanel CurrentPanel { get { return current; } }
 
 	public void BringIn(UIPanel panel)
 	{
@@ -128,14 +118,11 @@ public class UIPanelTab : UIButton
 {
 	public UIPanelManager panelManager;
 	public UIPanel panel;
-	protected bool isOn;
 
 	public bool Value
 	{
-		get { return isOn; }
 		set
 		{
-			isOn = value;
 			if (value)
 			{
 				panelManager.BringIn(panel);
@@ -155,7 +142,6 @@ public class UIScrollList : MonoBehaviour
 
 	public float ScrollPosition { get { return scrollPosition; } set { scrollPosition = Mathf.Clamp01(value); } }
 	public UIListItem SelectedItem { get { return selected; } }
-	public int Count { get { return items.Count; } }
 
 	public UIListItem CreateItem(GameObject prefab, string itemText)
 	{

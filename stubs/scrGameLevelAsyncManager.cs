@@ -7,7 +7,6 @@ public class scrGameLevelAsyncManager : MonoBehaviour
 {
 	public int myPlayerIndex;
 	public GameLevelAsyncData heldMatch;
-	public GameObject[] replayButtons;
 
 	protected static bool asyncActive;
 	protected static bool gameBegun;
@@ -78,11 +77,5 @@ public class scrGameLevelAsyncManager : MonoBehaviour
 	public void ReplayAllShots() { Debug.Log("replay all shots"); }
 	public void DebugNextTurn() { myPlayerIndex = 1 - myPlayerIndex; }
 
-	public void ToggleReplayButtons()
-	{
-		foreach (GameObject button in replayButtons)
-		{
-			button.SetActiveRecursively(!button.active);
-		}
-	}
+	public void ToggleReplayButtons() { }
 }

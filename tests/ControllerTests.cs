@@ -272,15 +272,15 @@ public class ControllerTests : GameTest
 			button.gkm = Make<GKManager>();
 			button.ezguiBtn = Make<UIButton>();
 		});
-		button.SendMessage("DoBtnPress");
+		button.gameObject.SendMessage("DoBtnPress");
 		Assert.Equal("Disconnect", button.ezguiBtn.Text);
 		Assert.Equal("controllers", GameKitBinding.session);
 		Assert.False(GameKitBinding.sessionAsServer);
 		EngineHost.Run(0.5f);
-		button.SendMessage("DoBtnPress");
+		button.gameObject.SendMessage("DoBtnPress");
 		Assert.Equal("Disconnect", button.ezguiBtn.Text);
 		EngineHost.Run(0.5f);
-		button.SendMessage("DoBtnPress");
+		button.gameObject.SendMessage("DoBtnPress");
 		Assert.Equal("Connect", button.ezguiBtn.Text);
 		Assert.Null(GameKitBinding.session);
 

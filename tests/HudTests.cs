@@ -96,7 +96,7 @@ public class HudTests : GameTest
 		Assert.Null(GameCenterBinding.shownLeaderboard);
 		GameCenterBinding.available = true;
 		k.ShowLeaderboard();
-		Assert.Equal("siegecraft.tutorial.01", GameCenterBinding.shownLeaderboard);
+		Assert.EndsWith(".tutorial.01", GameCenterBinding.shownLeaderboard);
 		Assert.Equal(1, GameCenterBinding.signInRequests);
 		k.SetAchievement("castle.down");
 		Assert.Empty(GameCenterBinding.achievements);

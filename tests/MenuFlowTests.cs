@@ -1,9 +1,10 @@
+using System;
 using UnityEngine;
 using Xunit;
 
 public class MenuFlowTests : GameTest
 {
-	internal static UIPanel Current { get { return Scenes.menus.CurrentPanel; } }
+	internal static UIPanel Current { get { return Array.Find(Scenes.menus.GetComponentsInChildren<UIPanel>(true), p => p.gameObject.active); } }
 
 	internal static Vector3 Scale(Component parent, string path)
 	{
@@ -185,7 +186,7 @@ public class MenuFlowTests : GameTest
 		Scenes.campaignList.ScrollPosition = 1f;
 		Scenes.setup.ChooseCampaign();
 		Assert.Same(Scenes.campaignMenu, Current);
-		Assert.False(PlayerPrefs.HasKey("lastCampaignSelected"));
+		Assert.Equal("none", PlayerPrefs.GetString("lastCampaignSelected", "none"));
 		Scenes.campaignList.ScrollPosition = 0f;
 		Scenes.setup.ChooseCampaign();
 		Assert.Same(Scenes.levelList.transform.parent.GetComponent<UIPanel>(), Current);
@@ -308,8 +309,8 @@ public class MenuFlowTests : GameTest
 		keeper.Pause();
 		Assert.True(keeper.b_paused);
 		Assert.Equal(0f, Time.timeScale);
-		Assert.False(keeper.btnQuit[0].IsHidden() || keeper.btnRestart[0].IsHidden() || keeper.btnQuitTxt[0].IsHidden());
-		Assert.True(keeper.lblPopupHeader.IsHidden());
+		Assert.True(keeper.btnQuit[0].renderer.enabled && keeper.btnRestart[0].renderer.enabled && keeper.btnQuitTxt[0].renderer.enabled);
+		Assert.False(keeper.lblPopupHeader.renderer.enabled);
 		EngineHost.Run(0.5f);
 		keeper.Pause();
 		Assert.True(keeper.b_paused);
@@ -317,8 +318,8 @@ public class MenuFlowTests : GameTest
 		keeper.Pause();
 		Assert.False(keeper.b_paused);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.True(keeper.btnQuit[0].IsHidden() && keeper.btnRestart[0].IsHidden() && keeper.btnRestartTxt[0].IsHidden());
-		Assert.False(keeper.lblPopupHeader.IsHidden());
+		Assert.False(keeper.btnQuit[0].renderer.enabled || keeper.btnRestart[0].renderer.enabled || keeper.btnRestartTxt[0].renderer.enabled);
+		Assert.True(keeper.lblPopupHeader.renderer.enabled);
 
 		EngineHost.SendToAll("OnApplicationPause", true);
 		Assert.True(keeper.b_paused);
@@ -344,7 +345,7 @@ public class MenuFlowTests : GameTest
 
 	static bool Shown(SpriteBase[] buttons)
 	{
-		return !buttons[0].IsHidden();
+		return buttons[0].renderer.enabled;
 	}
 
 	[Fact]

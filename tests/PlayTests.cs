@@ -48,7 +48,7 @@ public class PlayTests : GameTest
 	static Interaction_Patrol Unit(string tag, float x, int lives = 3, Component team = null)
 	{
 		Interaction_Patrol u = Piece(team, x, 1f, lives).gameObject.AddComponent<Interaction_Patrol>();
-		u.tag = tag;
+		u.gameObject.tag = tag;
 		return u;
 	}
 
@@ -222,7 +222,7 @@ public class PlayTests : GameTest
 			mine = Piece(home, 14f);
 			BoxCollider ground = Box<BoxCollider>(null, "Ground", 20f, -50f);
 			ground.size = Vector3.one * 100f;
-			ground.tag = "Stickable";
+			ground.gameObject.tag = "Stickable";
 		});
 		Shoot(a);
 		Assert.Equal(new[] { 0, 10, 1 }, new[] { a.lives, home.GetScore(), home.hits });
@@ -337,7 +337,7 @@ public class PlayTests : GameTest
 		Shoot(a, 1.5f);
 		Assert.True(Paused(near));
 		Assert.Equal(near.transform.position, effect.transform.position);
-		Assert.Equal(30, effect.particleEmitter.particleCount);
+		Assert.Equal(30, effect.gameObject.particleEmitter.particleCount);
 		EngineHost.Run(2.1f);
 		Assert.False(Paused(near));
 	}
@@ -349,7 +349,7 @@ public class PlayTests : GameTest
 		EngineHost.Build(() =>
 		{
 			mech = Scenes.Add<scrMangaMechControl>(null, "Mech");
-			Free(Box<Rigidbody>(null, "Shield", 0f)).tag = "BouncySurface";
+			Free(Box<Rigidbody>(null, "Shield", 0f)).gameObject.tag = "BouncySurface";
 			BoxCollider target = Box<BoxCollider>(null, "Target", 10f, 4f);
 			Free(target).GetComponent<BoxCollider>().size = Vector3.one * 3f;
 			mech.target = target.transform;
@@ -378,7 +378,7 @@ public class PlayTests : GameTest
 		EngineHost.Run(2.2f);
 		Assert.True(boss.animation.IsPlaying("special"));
 		Assert.Equal(boss.specialSkillLocator[0].position, effect.transform.position);
-		Assert.Equal(30, effect.particleEmitter.particleCount);
+		Assert.Equal(30, effect.gameObject.particleEmitter.particleCount);
 		Shoot(boss, 1.5f);
 		Assert.True(boss.animation.IsPlaying("death"));
 		Assert.True(boss.GetComponent<SteeringAgentComponent>().m_permaDead);
@@ -505,7 +505,7 @@ public class PlayTests : GameTest
 		{
 			level = Scenes.Add<scrLevelControlBase>(null, "Level");
 			level.units = new[] { Unit("Enemy", 0f), Unit("", 9f) };
-			Box<Rigidbody>(null, "Imp", 0.5f).tag = "Enemy";
+			Box<Rigidbody>(null, "Imp", 0.5f).gameObject.tag = "Enemy";
 			GameObject knight = EngineHost.MakePrefab(Scenes.Make(null, "Knight", typeof(Interaction_Patrol), typeof(SteeringAgentComponent)));
 			knight.GetComponent<SteeringAgentComponent>().m_maxSpeed = 2f;
 			scrTriggerUnitChange zone = Zone<scrTriggerUnitChange>(null, 3f);
@@ -623,7 +623,7 @@ public class PlayTests : GameTest
 		stone.active = true;
 		EngineHost.Step(F);
 		Assert.Equal(stone.transform.position, splash.transform.position);
-		Assert.Equal(30, splash.particleEmitter.particleCount);
+		Assert.Equal(30, splash.gameObject.particleEmitter.particleCount);
 	}
 
 	[Fact]
@@ -690,7 +690,7 @@ public class PlayTests : GameTest
 		Assert.False(first.gameObject.active);
 		while (Scenes.briefing.gameObject.active) Scenes.setup.NextLevelDescription();
 		Assert.True(Scenes.stream.reducedReflections);
-		Assert.Equal(Scenes.inGame, Scenes.menus.CurrentPanel);
+		Assert.Same(Scenes.inGame, MenuFlowTests.Current);
 		Assert.False(Scenes.cameraIntro.goVersus1.active);
 		EngineHost.Run(5f);
 		Assert.False(first.gameObject.active);

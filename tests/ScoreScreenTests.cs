@@ -41,7 +41,7 @@ public class ScoreScreenTests : GameTest
 		Assert.Equal("10", Label("coin amount"));
 		Assert.Equal("> 200", Label("score target"));
 		Assert.Equal("< 60s", Label("time target"));
-		Assert.False(Scenes.scoreSingle.transform.Find("player/player 1 highscore").GetComponent<SpriteText>().IsHidden());
+		Assert.True(Scenes.scoreSingle.transform.Find("player/player 1 highscore").renderer.enabled);
 		Assert.False(Lit(1));
 		Assert.True(Lit(2) && Lit(3));
 		Assert.Equal(10, PlayerPrefs.GetInt("coins"));
@@ -123,15 +123,15 @@ public class ScoreScreenTests : GameTest
 		SpriteText newHigh = Scenes.scoreSingle.transform.Find("player/player 1 highscore").GetComponent<SpriteText>();
 		Score(1002050, 0f, -99, -99);
 		Assert.Equal("1,002,050", Label("total"));
-		Assert.False(newHigh.IsHidden());
+		Assert.True(newHigh.renderer.enabled);
 		Assert.True(Lit(1));
 		Assert.Equal(1, PlayerPrefs.GetInt(key + ".stars0"));
 		Score(0, 0f, -99, -99);
-		Assert.True(newHigh.IsHidden());
+		Assert.False(newHigh.renderer.enabled);
 		Assert.True(Lit(1));
 		Assert.Equal(" done", Label("score target"));
 		Score(1002050, 0f, -99, -99);
-		Assert.True(newHigh.IsHidden());
+		Assert.False(newHigh.renderer.enabled);
 		Assert.Equal(1002050, PlayerPrefs.GetInt(key + ".highscore0"));
 
 		PlayerPrefs.SetInt("toggleAimAssist", 0);
@@ -139,7 +139,7 @@ public class ScoreScreenTests : GameTest
 		Assert.Equal("1,200,000", Label("total"));
 		Assert.Equal("Aim Assist - Off", Text(Scenes.scoreSingle, "Headings/aimassist"));
 		Assert.Equal("x 3", Label("aim multiplier"));
-		Assert.False(newHigh.IsHidden());
+		Assert.True(newHigh.renderer.enabled);
 		Assert.Equal(1200000, PlayerPrefs.GetInt(key + ".highscore0"));
 	}
 
@@ -165,7 +165,7 @@ public class ScoreScreenTests : GameTest
 	{
 		MenuFlowTests.FinishLevel(0);
 		Transform next = Scenes.scoreSingle.transform.Find("btnNext");
-		Assert.False(next.GetComponent<UIButton>().IsHidden());
+		Assert.True(next.renderer.enabled);
 		Scenes.setup.DoNextGame();
 		Assert.Equal(1.25f, Time.timeScale);
 		EngineHost.Run(0.5f);
@@ -175,7 +175,7 @@ public class ScoreScreenTests : GameTest
 		Assert.Equal("Level 2", layout.name);
 		layout.teams[0].ammo = 1;
 		MenuFlowTests.Shoot(layout, 0);
-		Assert.True(next.GetComponent<UIButton>().IsHidden());
+		Assert.False(next.renderer.enabled);
 		Scenes.setup.DoNextGame();
 		EngineHost.Run(0.5f);
 		Assert.True(Scenes.gameManager.IsInReplay());

@@ -38,7 +38,6 @@ namespace UnityEngine
 				Instance();
 				return slots[0];
 			}
-			set { sharedMaterial = value; instanced = true; }
 		}
 		public Material[] materials
 		{
@@ -86,7 +85,6 @@ namespace UnityEngine
 		public float speed = 1f;
 		public float time;
 		public bool enabled;
-		public float length { get { return clip.length; } }
 	}
 
 	public class Animation : Behaviour
@@ -136,19 +134,14 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioClip : Object
-	{
-		public float length;
-	}
+	public class AudioClip : Object { }
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		bool playing;
-		public bool isPlaying { get { return playing; } }
-		public void Play() { playing = clip != null; }
+		public void Play() { }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
 	}
 }

@@ -42,7 +42,7 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			iPhoneSettings.generation = iPhoneGeneration.Unknown;
 			RenderSettings.skybox = null;
-			Random.seed = 0;
+			Random.Reset();
 		}
 
 		/// <summary>Runs a scene builder as the engine loads a scene: the objects it makes get Awake and
@@ -205,15 +205,6 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.owner.gameObject == go);
 			foreach (Component c in go.components.ToArray())
 				if (c is MonoBehaviour) Disable((MonoBehaviour)c);
-		}
-
-		internal static void SetEnabled(Behaviour b, ref bool field, bool value)
-		{
-			if (field == value) return;
-			field = value;
-			MonoBehaviour mb = b as MonoBehaviour;
-			if (mb == null || mb.owner == null || !mb.awoken || !mb.gameObject.activeSelf) return;
-			if (value) Wake(mb); else Disable(mb);
 		}
 
 		static void RunStarts()
@@ -483,35 +474,29 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		readonly IEnumerator routine;
 		internal bool done;
 		int yieldFrame;
 		float resumeAt;
-		Coroutine waitFor;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; }
 
 		/// <summary>Not in the frame it yielded, not before its wait ends.</summary>
 		internal bool Ready()
 		{
-			return EngineHost.frame > yieldFrame && Time.time >= resumeAt && (waitFor == null || waitFor.done);
+			return EngineHost.frame > yieldFrame && Time.time >= resumeAt;
 		}
 
 		internal void MoveNext()
 		{
-			waitFor = null;
-			while (stack.Count > 0)
+			if (!routine.MoveNext())
 			{
-				IEnumerator top = stack.Peek();
-				if (!top.MoveNext()) { stack.Pop(); continue; }
-				object y = top.Current;
-				if (y is IEnumerator) { stack.Push((IEnumerator)y); continue; }
-				resumeAt = y is WaitForSeconds ? Time.time + ((WaitForSeconds)y).seconds : 0f;
-				waitFor = y as Coroutine;
-				yieldFrame = EngineHost.frame;
+				done = true;
 				return;
 			}
-			done = true;
+			WaitForSeconds wait = routine.Current as WaitForSeconds;
+			resumeAt = wait != null ? Time.time + wait.seconds : 0f;
+			yieldFrame = EngineHost.frame;
 		}
 	}
 }

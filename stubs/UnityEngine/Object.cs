@@ -69,7 +69,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types) : this(name, true)
 		{
 			foreach (Type t in types) AddComponent(t);
@@ -168,11 +167,8 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner.transform; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
-		public bool active { get { return owner.active; } set { owner.active = value; } }
+		public bool active { set { owner.active = value; } }
 
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-		public Component GetComponent(string type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
@@ -180,15 +176,12 @@ namespace UnityEngine
 		{
 			return owner.GetComponentsInChildren<T>(includeInactive);
 		}
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 
 		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Renderer renderer { get { return owner.renderer; } }
 		public Collider collider { get { return owner.collider; } }
 		public Camera camera { get { return owner.camera; } }
 		public Animation animation { get { return owner.animation; } }
-		public ParticleEmitter particleEmitter { get { return owner.particleEmitter; } }
 
 		/// <summary>Called on a fresh clone after its fields were copied from the original.</summary>
 		internal virtual void CopyState(Component original) { }
@@ -197,7 +190,7 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		bool isEnabled = true;
-		public bool enabled { get { return isEnabled; } set { EngineHost.SetEnabled(this, ref isEnabled, value); } }
+		public bool enabled { get { return isEnabled; } }
 	}
 
 	public class MonoBehaviour : Behaviour
