@@ -306,6 +306,7 @@ public static class Scenes
 
 		Layout("Level 1", 6, false);
 		Layout("Level 2", 12, false);
+		Layout("Level 3", 18, false);
 		Layout("Duel", 4, true);
 	}
 

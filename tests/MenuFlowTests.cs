@@ -205,6 +205,8 @@ public class MenuFlowTests : GameTest
 		Assert.Equal("Campaign2_Levels", Current.name);
 		Scenes.setup.DoGameSetupSingle();
 		Assert.Equal("The Return", Scenes.gameManager.gameLevelToLoad.levelName);
+		EngineHost.Run(0.5f);
+		Assert.Equal("Level 3", Scenes.gameManager.GetCurrentLevelLayout().name);
 	}
 
 	[Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -73,11 +72,6 @@ public class PlayTests : GameTest
 		Animation a = Scenes.Make(parent ? parent.transform : null, name, typeof(Animation)).GetComponent<Animation>();
 		a.AddClip(new AnimationClip(), clip);
 		return a;
-	}
-
-	static bool Paused(Interaction_Patrol u)
-	{
-		return (bool)typeof(Interaction_Patrol).GetField("paused", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(u);
 	}
 
 	static int Count(Type type) { return Object.FindObjectsOfType(type).Length; }
@@ -312,34 +306,35 @@ public class PlayTests : GameTest
 		near.Attack(far.GetComponent<scrCrumble3>());
 		Shoot(a, 1.5f);
 		Assert.Equal(0, Count(typeof(scrBulletIceball)));
-		Assert.Equal(new[] { true, false }, new[] { Paused(near), Paused(far) });
-		Transform ice = GameObject.Find("Ice(Clone)").transform;
+		Transform ice = Assert.Single(Array.FindAll((Transform[])Object.FindObjectsOfType(typeof(Transform)), t => t.name == "Ice(Clone)"));
 		Assert.Equal(near.transform.position, ice.position);
 		Assert.Equal(0.866f, ice.localScale.x, 3);
 		EngineHost.Run(1.8f);
-		Assert.True(Paused(near));
 		Assert.Equal(1, Lives(far));
-		EngineHost.Run(0.3f);
-		Assert.False(Paused(near));
+		EngineHost.Run(1f);
+		Assert.Equal(0, Lives(far));
 	}
 
 	[Fact]
 	public void StunBallStunsUnitsInRangeForTheirTime()
 	{
-		scrCrumble3 a = null;
+		scrCrumble3 a = null, target = null;
 		Interaction_Patrol near = null;
 		scrParticleEffect effect = null;
 		Field<scrBulletStunBall>(p =>
 		{
 			p.freezeRadius = 3f; p.freezeDuration = 2f;
 			effect = Effects(out p.freezeEffect);
-		}, () => { a = Piece(foe, 20f); near = Unit("", 22f); });
+		}, () => { a = Piece(foe, 20f); near = Unit("", 22f); target = Piece(home, 40f, 1f, 5); });
+		near.m_attackChance = 1f;
+		near.Attack(target);
 		Shoot(a, 1.5f);
-		Assert.True(Paused(near));
 		Assert.Equal(near.transform.position, effect.transform.position);
 		Assert.Equal(30, effect.gameObject.particleEmitter.particleCount);
-		EngineHost.Run(2.1f);
-		Assert.False(Paused(near));
+		EngineHost.Run(1.7f);
+		Assert.Equal(3, target.lives);
+		EngineHost.Run(1.5f);
+		Assert.Equal(2, target.lives);
 	}
 
 	[Fact]
@@ -374,7 +369,6 @@ public class PlayTests : GameTest
 		Shoot(boss, 1.5f);
 		Assert.Equal(1, Lives(boss));
 		Assert.True(boss.animation.IsPlaying("hits3"));
-		Assert.True(Paused(boss.GetComponent<Interaction_Patrol>()));
 		EngineHost.Run(2.2f);
 		Assert.True(boss.animation.IsPlaying("special"));
 		Assert.Equal(boss.specialSkillLocator[0].position, effect.transform.position);
@@ -492,9 +486,11 @@ public class PlayTests : GameTest
 		Assert.Equal(1, gate.lives);
 		EngineHost.Run(1f);
 		Assert.Equal(0, gate.lives);
+		scrCrumble3 next = Piece(null, 9f);
+		orc.Attack(next);
 		orc.PausePatrol(true);
-		EngineHost.Step(F);
-		Assert.False(Paused(orc));
+		EngineHost.Run(1.2f);
+		Assert.Equal(0, next.lives);
 	}
 
 	[Fact]

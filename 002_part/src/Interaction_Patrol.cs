@@ -73,16 +73,13 @@ public class Interaction_Patrol : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Stops and dances; a time of -1 dances on until the unit is moved again.
+	/// Stops and dances on.
 	/// </summary>
 	public void Dance(float time) {
 		PausePatrol(true);
 		SteeringAgentComponent agent = GetComponent<SteeringAgentComponent>();
 		if (agent != null) {
 			agent.PlayArbitraryAnimation("dance", true);
-		}
-		if (time > 0.0f) {
-			PausePatrolDelayed(false, time);
 		}
 	}
 }

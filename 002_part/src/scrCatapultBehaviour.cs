@@ -9,7 +9,6 @@ using UnityEngine;
 public class scrCatapultBehaviour : MonoBehaviour {
 	public scrTowerBehaviour tower;
 	public scrProjectile projectile;
-	public Transform launchPoint;
 	public float flightTime = 1.5f;
 	public Vector3 weaponTarget;
 	public bool dirty;
@@ -55,14 +54,13 @@ public class scrCatapultBehaviour : MonoBehaviour {
 		if (projectile == null || (tower != null && tower.ammo <= 0)) {
 			return;
 		}
-		Vector3 from = launchPoint != null ? launchPoint.position : transform.position;
-		GameObject shot = Instantiate(projectile.gameObject, from, Quaternion.identity) as GameObject;
+		GameObject shot = Instantiate(projectile.gameObject, transform.position, Quaternion.identity) as GameObject;
 		scrProjectile proj = shot.GetComponent<scrProjectile>();
 		proj.tower = tower;
 		proj.weapon = this;
-		shot.transform.forward = weaponTarget - from;
+		shot.transform.forward = weaponTarget - transform.position;
 		// the launch velocity that falls onto the target after flightTime
-		shot.rigidbody.velocity = (weaponTarget - from) / flightTime - Physics.gravity * (0.5f * flightTime);
+		shot.rigidbody.velocity = (weaponTarget - transform.position) / flightTime - Physics.gravity * (0.5f * flightTime);
 		proj.Shoot();
 		if (tower != null) {
 			tower.shots++;

@@ -7,12 +7,8 @@ public class scrGui_BarGraph : MonoBehaviour {
 	public Transform bar;
 	public int maxValue = 1;
 	
-	protected int currValue;
-	
 	public int CurrValue {
-		get { return currValue; }
 		set {
-			currValue = value;
 			bar.localScale = new Vector3((float)value / maxValue, 1.0f, 1.0f);
 		}
 	}

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// One pooled effect: triggered, it goes to its target (or targetPos), emits and plays, follows the
+/// One pooled effect: triggered, it goes to its target (or targetPos), emits, follows the
 /// target, and switches itself off after duration.
 /// </summary>
 public class scrParticleEffect : MonoBehaviour {
@@ -20,9 +20,6 @@ public class scrParticleEffect : MonoBehaviour {
 		playing = true;
 		foreach (ParticleEmitter emitter in GetComponentsInChildren<ParticleEmitter>()) {
 			emitter.Emit(emitCount);
-		}
-		if (animation != null) {
-			animation.Play();
 		}
 	}
 	

@@ -118,7 +118,7 @@ public class scrTowerBehaviour : MonoBehaviour {
 		if (gameData.startAmmo > 0 && ammo <= 0 && !ShotInFlight()) {
 			return true;
 		}
-		if (gameData.destroyTower && pieces.Length > 0 && System.Array.TrueForAll(pieces, p => p.lives <= 0)) {
+		if (gameData.destroyTower && pieces.Length > 0 && PiecesStanding() == 0) {
 			return true;
 		}
 		if (gameData.destroyUnits && levelControl != null && levelControl.UnitsLeft() == 0) {
@@ -137,6 +137,16 @@ public class scrTowerBehaviour : MonoBehaviour {
 			}
 		}
 		return false;
+	}
+	
+	protected int PiecesStanding() {
+		int standing = 0;
+		foreach (scrCrumble3 piece in pieces) {
+			if (piece.lives > 0) {
+				standing++;
+			}
+		}
+		return standing;
 	}
 	
 	protected int MiscDown() {
