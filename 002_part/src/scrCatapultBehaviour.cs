@@ -58,9 +58,10 @@ public class scrCatapultBehaviour : MonoBehaviour {
 		scrProjectile proj = shot.GetComponent<scrProjectile>();
 		proj.tower = tower;
 		proj.weapon = this;
-		shot.transform.forward = weaponTarget - transform.position;
+		Vector3 toTarget = weaponTarget - transform.position;
+		shot.transform.forward = toTarget;
 		// the launch velocity that falls onto the target after flightTime
-		shot.rigidbody.velocity = (weaponTarget - transform.position) / flightTime - Physics.gravity * (0.5f * flightTime);
+		shot.rigidbody.velocity = toTarget / flightTime - Physics.gravity * (0.5f * flightTime);
 		proj.Shoot();
 		if (tower != null) {
 			tower.shots++;

@@ -128,7 +128,7 @@ namespace UnityEngine
 			RunCoroutines();
 			foreach (GameObject go in scene.ToArray())
 				if (go.activeSelf)
-					foreach (Animation a in go.GetComponents<Animation>()) if (a.enabled) a.Advance(Time.deltaTime);
+					foreach (Animation a in go.GetComponents<Animation>()) a.Advance(Time.deltaTime);
 			RunDestroys();
 			if (pendingLevel != null)
 			{
@@ -178,7 +178,7 @@ namespace UnityEngine
 				toStart.Add(mb);
 				Send(mb, "Awake", null, false);
 			}
-			if (mb.enabled && !mb.enableSent && mb.gameObject.activeSelf && !mb.destroyed)
+			if (!mb.enableSent && mb.gameObject.activeSelf && !mb.destroyed)
 			{
 				mb.enableSent = true;
 				Send(mb, "OnEnable", null, false);
@@ -212,7 +212,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in toStart.ToArray())
 			{
 				if (mb.destroyed) { toStart.Remove(mb); continue; }
-				if (!mb.enabled || !mb.gameObject.activeSelf) continue;
+				if (!mb.gameObject.activeSelf) continue;
 				toStart.Remove(mb);
 				mb.started = true;
 				Send(mb, "Start", null, false);
@@ -225,7 +225,7 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && mb.started && mb.enabled && !mb.destroyed && go.activeSelf) Send(mb, message, null, false);
+					if (mb != null && mb.started && !mb.destroyed && go.activeSelf) Send(mb, message, null, false);
 				}
 		}
 

@@ -187,11 +187,7 @@ namespace UnityEngine
 		internal virtual void CopyState(Component original) { }
 	}
 
-	public class Behaviour : Component
-	{
-		bool isEnabled = true;
-		public bool enabled { get { return isEnabled; } }
-	}
+	public class Behaviour : Component { }
 
 	public class MonoBehaviour : Behaviour
 	{

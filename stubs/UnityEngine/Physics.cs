@@ -77,7 +77,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-		static readonly Dictionary<long, bool> contacts = new Dictionary<long, bool>();
+		static HashSet<long> contacts = new HashSet<long>();
 
 		internal static void Reset()
 		{
@@ -109,20 +109,19 @@ namespace UnityEngine
 					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (a.gameObject == b.gameObject || (ra == null && rb == null)) continue;
-					if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
+					if (!trigger && !Moving(ra) && !Moving(rb)) continue;
 					if (!a.bounds.Intersects(b.bounds)) continue;
 					long key = (long)Math.Min(a.GetInstanceID(), b.GetInstanceID()) << 32 | (uint)Math.Max(a.GetInstanceID(), b.GetInstanceID());
 					touching.Add(key);
-					bool known = contacts.ContainsKey(key);
-					contacts[key] = true;
+					bool known = contacts.Contains(key);
 					if (trigger) Contact(a, b, known ? "OnTriggerStay" : "OnTriggerEnter");
 					else if (!known) Contact(a, b, "OnCollisionEnter");
-					Rigidbody mover = Moving(ra) && !Moving(rb) ? ra : Moving(rb) && !Moving(ra) ? rb : null;
-					if (trigger || !mover) continue;
+					if (trigger || Moving(ra) == Moving(rb)) continue;
+					Rigidbody mover = Moving(ra) ? ra : rb;
 					if (!known) mover.velocity = Vector3.zero;
 					mover.resting = true;
 				}
-			foreach (long key in new List<long>(contacts.Keys)) if (!touching.Contains(key)) contacts.Remove(key);
+			contacts = touching;
 		}
 
 		static bool Moving(Rigidbody body) { return body != null && !body.isKinematic; }
