@@ -128,6 +128,10 @@ public class ControllerTests : GameTest
 		Assert.Equal("host,1", Last.text);
 		EngineHost.SendToAll("OnApplicationQuit", null);
 		Assert.Equal("controllers", GameKitBinding.session);
+		UnityEngine.Object.Destroy(host.gameObject);
+		EngineHost.Step(0.02f);
+		GameKitManager.RaisePeerConnected("c4");
+		Assert.Equal(3, GameKitBinding.sent.Count);
 	}
 
 	[Fact]

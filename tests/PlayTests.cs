@@ -251,17 +251,17 @@ public class PlayTests : GameTest
 	{
 		scrCrumble3 a = null, wall = null;
 		Interaction_Patrol enemy = null, own = null;
-		Field<scrBulletGreenDOT>(p => p.damageChance = 1f, () =>
+		Field<scrBulletGreenDOT>(p => { p.damageChance = 1f; p.damagePerTick = 20; }, () =>
 		{
 			a = Piece(foe, 20f);
-			enemy = Unit("", 22f, 5, foe);
-			own = Unit("", 24f, 5, home);
+			enemy = Unit("", 22f, 8, foe);
+			own = Unit("", 24f, 8, home);
 			wall = Piece(foe, 22f, 3f, 5);
 			Box<BoxCollider>(null, "Ground", 20f, -0.5f).size = new Vector3(40f, 1f, 40f);
 		});
 		Shoot(a, 9f);
 		Assert.Equal(new[] { 0, 2, 2, 5 }, Array.ConvertAll(new Component[] { a, enemy, own, wall }, Lives));
-		Assert.Equal(20 + 60 - 15, home.GetScore());
+		Assert.Equal(20 + 120 - 30, home.GetScore());
 		Assert.Equal(0, Count(typeof(scrBulletGreenDOT)));
 	}
 
@@ -271,11 +271,11 @@ public class PlayTests : GameTest
 		Interaction_Patrol enemy = null;
 		Field<scrBulletGreenDotWithMesh>(p =>
 		{
-			p.numMeshes = 5; p.damageChance = 1f; p.tickLength = 0.5f;
+			p.numMeshes = 5; p.damageChance = 1f; p.tickLength = 0.5f; p.damagePerTick = 20;
 			p.effectMesh = EngineHost.MakePrefab(new GameObject("Patch"));
 		}, () =>
 		{
-			enemy = Unit("", 20f, 6, foe);
+			enemy = Unit("", 20f, 9, foe);
 			BoxCollider ground = Box<BoxCollider>(null, "Ground", 20f, -0.5f);
 			ground.size = new Vector3(40f, 1f, 40f);
 			ground.gameObject.layer = 12;
@@ -288,7 +288,7 @@ public class PlayTests : GameTest
 		Assert.All(patches, t => Assert.Equal(0f, t.position.y, 3));
 		Piece(null, shell.transform.position.x - 0.7f, shell.transform.position.y + 1f).rigidbody.isKinematic = false;
 		EngineHost.Run(2f);
-		Assert.Equal(6 - 2 - 3, Lives(enemy));
+		Assert.Equal(9 - 2 - 3 * 2, Lives(enemy));
 		Assert.True(shell == null);
 	}
 
@@ -358,6 +358,10 @@ public class PlayTests : GameTest
 		Assert.Equal(new[] { true, false }, Array.ConvertAll(rockets, r => r.transform.position.y > 1f));
 		EngineHost.Run(3f);
 		Assert.Equal(new[] { 0, 2 }, new[] { Count(typeof(scrRocket)), Count(typeof(ParticleEmitter)) });
+		mech.rocketInterval = 0f;
+		mech.SetRocketTaps(1);
+		EngineHost.Run(3f);
+		Assert.Equal(0, Count(typeof(scrRocket)));
 	}
 
 	[Fact]
@@ -664,12 +668,17 @@ public class PlayTests : GameTest
 		});
 		Assert.Equal(7.5f, boat.target["walk"].time);
 		EngineHost.Step(F);
-		boat.boat.transform.position = new Vector3(0.5f, 0f, 0f);
-		EngineHost.Run(1.7f);
+		for (int i = 0; i < 51; i++)
+		{
+			boat.boat.transform.position += Vector3.right * 0.5f;
+			EngineHost.Step(F);
+		}
 		Assert.True(boat.gameObject.active);
 		Assert.Equal(1, level.UnitsLeft());
-		Assert.InRange(boat.wake.transform.localScale.x, 0.15f, 0.25f);
+		float sailing = boat.wake.transform.localScale.x;
+		Assert.InRange(sailing, 0.15f, 0.25f);
 		EngineHost.Run(0.3f);
+		Assert.True(boat.wake.transform.localScale.x < sailing);
 		Assert.False(boat.gameObject.active);
 		Assert.Equal(0, level.UnitsLeft());
 	}
@@ -737,6 +746,8 @@ public class PlayTests : GameTest
 		Assert.True(layout.transform.Find("Module(Clone)").gameObject.active);
 		Assert.False(Scenes.loadingScreen.active);
 		layout.Activate(gld);
+		EngineHost.Step(F);
+		Assert.Single(Array.FindAll(layout.GetComponentsInChildren<Transform>(true), t => t.name == "Module(Clone)"));
 		Assert.Equal(pick, gld.chosenRandomLayouts[0]);
 		Assert.Equal(new[] { team.layouts[pick] }, Array.FindAll(team.layouts, l => l.active));
 		layout.Deactivate();

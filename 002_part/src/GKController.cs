@@ -72,6 +72,11 @@ public class GKController : MonoBehaviour
 										playerControlIcons [playerIndex].Text = "-";
 								} else {
 										// Add icon
+										if (playerControllers [controllerIndex] != -1) {
+												clearPlayerData (controllerIndex);
+												playerControlIcons [playerControllers [controllerIndex]].SetColor (Color.grey);
+												playerControlIcons [playerControllers [controllerIndex]].Text = "-";
+										}
 										playerControllers [controllerIndex] = playerIndex;
 										activeControllers [controllerIndex] = 1;
 										playerControlIcons [playerIndex].SetColor (colorTable [controllerIndex]);
@@ -209,6 +214,18 @@ public class GKController : MonoBehaviour
 				GameKitManager.receivedConnectionRequestFromPeer += receivedConnectionRequestFromPeer;
 				GameKitManager.peerConnectedForVoiceChat += onPeerConnectedForVoiceChat;
 				GameKitManager.peerDisconnectedFromVoiceChat += onPeerDisconnectedFromVoiceChat;
+		}
+		
+		void OnDestroy ()
+		{
+				GameKitManager.peerConnected -= onPeerConnected;
+				GameKitManager.peerDisconnected -= onPeerDisconnect;
+				GameKitManager.peerPickerCancelled -= onPeerPickerCanceled;
+				GameKitManager.peerBecameAvailable -= peerBecameAvailable;
+				GameKitManager.peerBecameUnavailable -= peerBecameUnavailable;
+				GameKitManager.receivedConnectionRequestFromPeer -= receivedConnectionRequestFromPeer;
+				GameKitManager.peerConnectedForVoiceChat -= onPeerConnectedForVoiceChat;
+				GameKitManager.peerDisconnectedFromVoiceChat -= onPeerDisconnectedFromVoiceChat;
 		}
 		
 		//------------

@@ -26,9 +26,10 @@ public class scrBoatWakeFake : MonoBehaviour
 	}
 	void Update()
 	{
-		// Squared distance from lastPos over fullspeed, clamped to 0..1, because this boat is
-		// moved by animation rather than by a rigidbody.
+		// Squared distance moved since the last frame over fullspeed, clamped to 0..1, because this
+		// boat is moved by animation rather than by a rigidbody.
 		float pct=Mathf.Clamp((boat.transform.position - lastPos).sqrMagnitude/fullspeed,0.0f,1.0f);
+		lastPos=boat.transform.position;
 		currspeed=Mathf.Lerp(currspeed,pct,sTK.f_deltaTime);
 		
 		wake.transform.localScale=new Vector3(currspeed,1.0f,currspeed);

@@ -108,10 +108,11 @@ public class scrBossController_Android : MonoBehaviour
 			// The health bar shows how many arm lasers still have lives.
 			healthBar.CurrValue=laserCount;
 			
-			// Runs on every frame while no laser has lives left. Power 10000 makes this a single
+			// Runs once, on the first frame with no laser lives left. Power 10000 makes this a single
 			// overwhelming hit.
 			if(hasArms && !anyLasers)
 			{
+				hasArms=false;
 				armLightning.SetActiveRecursively(false);
 				
 				//Zap it!

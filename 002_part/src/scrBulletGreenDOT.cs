@@ -64,7 +64,7 @@ public class scrBulletGreenDOT : scrProjectile
 						if((scCrumbleCol=hit.gameObject.GetComponent("scrCrumble3") as scrCrumble3)!=null
 							&& hit.gameObject.GetComponent("Interaction_Patrol")!=null)
 						{
-							int si=scCrumbleCol.doCollision(power,tower,tower.floater,puType);
+							int si=scCrumbleCol.doCollision(damagePerTick,tower,tower.floater,puType);
 							if(si>0)
 							{
 								if(tower==scCrumbleCol.tower)

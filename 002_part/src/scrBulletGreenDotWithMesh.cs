@@ -71,7 +71,7 @@ public class scrBulletGreenDotWithMesh : scrProjectile
                                 // plain structures are scored only by the impact blast.
                                 if (c.gameObject.GetComponent("Interaction_Patrol") != null)
                                 {
-                                    int points = crumb.doCollision(power, tower, tower.floater, puType);
+                                    int points = crumb.doCollision(damagePerTick, tower, tower.floater, puType);
                                     if (points > 0)
                                     {
                                         // Hitting a piece of the shooter's own tower costs half

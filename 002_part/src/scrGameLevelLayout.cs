@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /**
  * Class for showing a level layout.  Each level layout is defined as a
@@ -39,6 +40,7 @@ public class scrGameLevelLayout : MonoBehaviour
     protected bool isAlive = false;
 
     protected Interaction_Patrol[] units;
+    protected List<GameObject> moduleClones = new List<GameObject>();
 
     // Use this for initialization
     void Start()
@@ -61,8 +63,6 @@ public class scrGameLevelLayout : MonoBehaviour
         {
             foreach (scrTowerBehaviour current in teams)
             {
-                // Every team is still checked after a finish, so EndGame can be called more than
-                // once in the same frame.
                 if (current.CheckForFinish())
                 {
                     units = gameObject.GetComponentsInChildren<Interaction_Patrol>();
@@ -80,6 +80,7 @@ public class scrGameLevelLayout : MonoBehaviour
                     }
                     isAlive = false;
                     sTK.EndGame();
+                    break;
                 }
             }
         }
@@ -125,13 +126,18 @@ public class scrGameLevelLayout : MonoBehaviour
         }
         /* for each module, instantiate a clone, set it to be a child
          * of this level definition object and activate it */
+        foreach (GameObject clone in moduleClones)
+        {
+            // Reactivating an existing layout replaces the clones of the last Activate.
+            Destroy(clone);
+        }
+        moduleClones.Clear();
         foreach (GameObject current3 in modules)
         {
-            // Modules are cloned on every Activate and the clones are never removed, so
-            // reactivating an existing layout adds another set.
             GameObject newModuleInstance = Instantiate(current3) as GameObject;
             newModuleInstance.transform.parent = gameObject.transform;
             newModuleInstance.SetActiveRecursively(true);
+            moduleClones.Add(newModuleInstance);
         }
 
         scrOrbitCameraController orbitcam = (FindObjectOfType(typeof(scrOrbitCameraController)) as scrOrbitCameraController);

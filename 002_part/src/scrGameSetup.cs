@@ -408,7 +408,7 @@ public class scrGameSetup : MonoBehaviour {
 			rightAccuracyBonusScroll.Text = FormatScore(accBonRight);
 			rightTotalScroll.Text = FormatScore(scores[1]+accBonRight);
 			
-			scoreSingle.gameObject.SetActiveRecursively(false);
+			scoreDouble.gameObject.SetActiveRecursively(false);
 		}
 		
 		if (players == 4) {

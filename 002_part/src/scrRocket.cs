@@ -34,12 +34,12 @@ public class scrRocket : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // fireDelay counts down to just below zero, then the next frame clamps it to zero and
-        // starts homing; a delay of exactly zero never starts it.
+        // fireDelay counts down to zero or just below, then the next frame clamps it to zero and
+        // starts homing; a delay of zero starts it on the first frame.
         if(fireDelay > 0) {
             fireDelay -= Time.deltaTime;
         }
-        else if(fireDelay < 0) {
+        else {
             fireDelay = 0;
             headToTarget = true;
         }

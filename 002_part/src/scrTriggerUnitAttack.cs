@@ -40,8 +40,8 @@ public class scrTriggerUnitAttack : MonoBehaviour {
                         ipMyself = crMyself.GetComponent<Interaction_Patrol>();
                     }
                 }
-                // A dead defender starts no fight.
-                if (crMyself.lives <= 0) {
+                // A missing or dead defender starts no fight.
+                if (crMyself == null || crMyself.lives <= 0) {
                     return;
                 }
                 scrCrumble3 cr = other.gameObject.GetComponent<scrCrumble3>();

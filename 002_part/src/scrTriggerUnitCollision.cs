@@ -28,7 +28,7 @@ public class scrTriggerUnitCollision : MonoBehaviour {
 			crTarget = other.gameObject.GetComponent<scrCrumble3>();
 			if ( crTarget != null && crTarget.lives > 0 ) {
 				crMyself.doCollision( 1000, crTarget.tower, null, puType );
-				crTarget.doCollision( 1000, crTarget.tower, null, puType );
+				crTarget.doCollision( 1000, crMyself.tower, null, puType );
 			}
 		}
 	}

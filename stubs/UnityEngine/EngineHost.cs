@@ -319,6 +319,7 @@ namespace UnityEngine
 			{
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				if (go.activeSelf) foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour) Disable((MonoBehaviour)c);
+				foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour && ((MonoBehaviour)c).awoken) Send((MonoBehaviour)c, "OnDestroy", null, false);
 				foreach (Component c in go.components) c.destroyed = true;
 				go.destroyed = true;
 				if (go.transform.parentTransform != null) go.transform.parentTransform.children.Remove(go.transform);
@@ -327,7 +328,7 @@ namespace UnityEngine
 			}
 			else if (comp != null && !(comp is Transform))
 			{
-				if (comp is MonoBehaviour) { Disable((MonoBehaviour)comp); StopCoroutines((MonoBehaviour)comp); }
+				if (comp is MonoBehaviour) { Disable((MonoBehaviour)comp); StopCoroutines((MonoBehaviour)comp); if (((MonoBehaviour)comp).awoken) Send((MonoBehaviour)comp, "OnDestroy", null, false); }
 				comp.gameObject.components.Remove(comp);
 				comp.destroyed = true;
 			}
