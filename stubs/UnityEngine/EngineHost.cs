@@ -192,6 +192,11 @@ namespace UnityEngine
 			Send(mb, "OnDisable", null, false);
 		}
 
+		static void Destroyed(MonoBehaviour mb)
+		{
+			if (mb.awoken) Send(mb, "OnDestroy", null, false);
+		}
+
 		internal static void SetActive(GameObject go, bool value)
 		{
 			if (go.activeSelf == value) return;
@@ -319,7 +324,7 @@ namespace UnityEngine
 			{
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				if (go.activeSelf) foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour) Disable((MonoBehaviour)c);
-				foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour && ((MonoBehaviour)c).awoken) Send((MonoBehaviour)c, "OnDestroy", null, false);
+				foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour) Destroyed((MonoBehaviour)c);
 				foreach (Component c in go.components) c.destroyed = true;
 				go.destroyed = true;
 				if (go.transform.parentTransform != null) go.transform.parentTransform.children.Remove(go.transform);
@@ -328,7 +333,7 @@ namespace UnityEngine
 			}
 			else if (comp != null && !(comp is Transform))
 			{
-				if (comp is MonoBehaviour) { Disable((MonoBehaviour)comp); StopCoroutines((MonoBehaviour)comp); if (((MonoBehaviour)comp).awoken) Send((MonoBehaviour)comp, "OnDestroy", null, false); }
+				if (comp is MonoBehaviour) { Disable((MonoBehaviour)comp); StopCoroutines((MonoBehaviour)comp); Destroyed((MonoBehaviour)comp); }
 				comp.gameObject.components.Remove(comp);
 				comp.destroyed = true;
 			}
