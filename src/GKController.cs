@@ -24,7 +24,6 @@ public class GKController : MonoBehaviour
 		protected string[] serverPeerId;
 		protected Color myColor;
 		protected int myIndex;
-		protected bool connectedToServer;
 		protected bool allowNewControllers;
 		protected string[] controllerPeerIds;
 		protected string[] controllerNicks;
@@ -32,7 +31,6 @@ public class GKController : MonoBehaviour
 		protected int[] activeControllers;
 		protected Hashtable peerControllerMap;
 				
-		protected int playerActive;
 		protected int controllerActive;
 		
 		// Game OBJs
@@ -55,8 +53,8 @@ public class GKController : MonoBehaviour
 	
 		public void SetPlayerController (int playerIndex)
 		{
-				UIListItem ddiController = ddlControllers.SelectedItem as UIListItem;
-				int controllerIndex = (int)ddiController.Data;
+				UIListItem selectedItem = ddlControllers.SelectedItem as UIListItem;
+				int controllerIndex = (int)selectedItem.Data;
 				Debug.Log("controller index: " + controllerIndex);
 			
 				if (controllerIndex < playerControllers.Length) {
@@ -143,7 +141,7 @@ public class GKController : MonoBehaviour
 		
 		public void ShowControllerList (int idx)
 		{
-				int numController = peerControllerMap.Count;
+				int connectedCount = peerControllerMap.Count;
 				for(int i=0;i<numControllers;i++)
 				{	
 						if (activeControllers [i] == -1) continue;
@@ -162,7 +160,7 @@ public class GKController : MonoBehaviour
 								item.Data = i;
 						}
 				}
-				ddlControllers.viewableArea.y = (numController) * 1.7f;
+				ddlControllers.viewableArea.y = (connectedCount) * 1.7f;
 				ddlControllers.SetSelectedItem (0);
 
 				ddlControllers.PositionItems();

@@ -25,8 +25,6 @@ public class GKController_UnderSiege : GKController
 	public PlayerProfile_UnderSiege profile = new PlayerProfile_UnderSiege();	
 	public Remote_UnderSiege[] remotes = new Remote_UnderSiege[8];
 	
-	protected ArrayList swingVectorArray;
-	protected Vector3[] swingVectors;
 	
 	public int score;
 	public UIButton.CONTROL_STATE btnState;	

@@ -83,10 +83,10 @@ public class GameLevelData
     /// precision beyond three decimals is lost.
     /// </summary>
     private string f2s(float v) { return ""+Mathf.RoundToInt(1000f * v); }
-    private float s2f(string v) { return System.Single.Parse(v) * 0.001f; }
+    private float s2f(string v) { return float.Parse(v) * 0.001f; }
 
     private string i2s(int v) { return ""+v; }
-    private int s2i(string v) { return System.Int32.Parse(v); }
+    private int s2i(string v) { return int.Parse(v); }
 
     public string Serialize()
     {

@@ -70,7 +70,7 @@ public class scrCampaignData : MonoBehaviour
 
                 // Stars are reported as a percent of three per level, e.g. 12 of 15 levels*3 ...
                 // 12/45 gives about 26.7.
-                UpdateStarAchievement(100f*((float)stars / ((float)(levels.Length) * 3f)));
+                UpdateStarAchievement(100f*(stars / (levels.Length * 3f)));
             }
         }
         else

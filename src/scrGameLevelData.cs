@@ -138,18 +138,18 @@ public class scrGameLevelData : MonoBehaviour
         {
             // Groups below the top one are zero padded to three digits; for example 1005 gives "1"
             // and ",005", making "1,005".
-            int num = score % 1000;
+            int group = score % 1000;
             if (score < 1000) {
-                outstr = num + outstr;
+                outstr = group + outstr;
             }
-            else if (num < 10) {
-                outstr = ",00" + num + outstr;
+            else if (group < 10) {
+                outstr = ",00" + group + outstr;
             }
-            else if (num < 100) {
-                outstr = ",0" + num + outstr;
+            else if (group < 100) {
+                outstr = ",0" + group + outstr;
             }
             else {
-                outstr = "," + num + outstr;
+                outstr = "," + group + outstr;
             }
             score = score / 1000;
         }

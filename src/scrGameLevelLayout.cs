@@ -61,9 +61,9 @@ public class scrGameLevelLayout : MonoBehaviour
          */
         if (isAlive && sTK.GetGameTime() > 0 && !scrGameLevelAsyncManager.IsAsyncActive())
         {
-            foreach (scrTowerBehaviour current in teams)
+            foreach (scrTowerBehaviour tower in teams)
             {
-                if (current.CheckForFinish())
+                if (tower.CheckForFinish())
                 {
                     units = gameObject.GetComponentsInChildren<Interaction_Patrol>();
                     foreach (Interaction_Patrol mech in units)
@@ -97,16 +97,16 @@ public class scrGameLevelLayout : MonoBehaviour
         int count = 0;
         // Teams marked cannotWin are skipped, so only the first count entries of each array are
         // filled and the rest stay at defaults.
-        foreach (scrTowerBehaviour current in teams)
+        foreach (scrTowerBehaviour team in teams)
         {
-            if (!current.cannotWin)
+            if (!team.cannotWin)
             {
-                name[count] = current.playerNameString;
-                score[count] = current.GetScore();
-                acc[count] = current.GetAccuracy();
-                accbonus[count] = current.GetAccBonus();
-                timebonus[count] = current.GetTimeBonus();
-                starcount[count] = current.GetStarCount();
+                name[count] = team.playerNameString;
+                score[count] = team.GetScore();
+                acc[count] = team.GetAccuracy();
+                accbonus[count] = team.GetAccBonus();
+                timebonus[count] = team.GetTimeBonus();
+                starcount[count] = team.GetStarCount();
                 count++;
             }
         }
@@ -132,9 +132,9 @@ public class scrGameLevelLayout : MonoBehaviour
             Destroy(clone);
         }
         moduleClones.Clear();
-        foreach (GameObject current3 in modules)
+        foreach (GameObject module in modules)
         {
-            GameObject newModuleInstance = Instantiate(current3) as GameObject;
+            GameObject newModuleInstance = Instantiate(module) as GameObject;
             newModuleInstance.transform.parent = gameObject.transform;
             newModuleInstance.SetActiveRecursively(true);
             moduleClones.Add(newModuleInstance);
@@ -190,7 +190,6 @@ public class scrGameLevelLayout : MonoBehaviour
                 swap.Swap();
             }
         }
-        // With no controlled team nothing else removes the loading screen, so it is removed here.
         if (!hasPlayers)
         {
             // no team has a controller, so remove the loading screen here

@@ -40,7 +40,7 @@ public class scrGameManager : MonoBehaviour
     protected scrParticleEffectManager[] peManagers;
     public string levelToLoad;
     // set in Start, Update does nothing without it
-    protected bool iPad;
+    protected bool started;
     // added to wait for cache asset managers to cache streaming assets
     protected float stime;
 
@@ -85,7 +85,7 @@ public class scrGameManager : MonoBehaviour
         currLevelLayoutGo = null;
         peManagers = FindObjectsOfType(typeof(scrParticleEffectManager)) as scrParticleEffectManager[];
 
-        iPad = true;
+        started = true;
         
         if (Application.platform == RuntimePlatform.IPhonePlayer &&
             iCloudBinding.isiCloudAvailable()) {
@@ -116,9 +116,8 @@ public class scrGameManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // iPad is always set to true in Start, so this guard only stops Update until Start has
-        // run.
-        if (!iPad)
+        // This guard only stops Update until Start has run.
+        if (!started)
         {
             return;
         }
@@ -216,10 +215,10 @@ public class scrGameManager : MonoBehaviour
             currLevelLayout.Activate(gameLevelToLoad);
         }
 
-        scrGoreSwapper[] gsCurr = FindObjectsOfType(typeof(scrGoreSwapper)) as scrGoreSwapper[];
-        foreach (scrGoreSwapper scr in gsCurr)
+        scrGoreSwapper[] swappers = FindObjectsOfType(typeof(scrGoreSwapper)) as scrGoreSwapper[];
+        foreach (scrGoreSwapper swapper in swappers)
         {
-            scr.TestGore();
+            swapper.TestGore();
         }
         
         sTK.Restart();
@@ -254,10 +253,10 @@ public class scrGameManager : MonoBehaviour
         // layout must have been found during an earlier load.
         currLevelLayout.Activate(gameLevelToLoad);
 
-        scrGoreSwapper[] gsCurr = FindObjectsOfType(typeof(scrGoreSwapper)) as scrGoreSwapper[];
-        foreach (scrGoreSwapper scr in gsCurr)
+        scrGoreSwapper[] swappers = FindObjectsOfType(typeof(scrGoreSwapper)) as scrGoreSwapper[];
+        foreach (scrGoreSwapper swapper in swappers)
         {
-            scr.TestGore();
+            swapper.TestGore();
         }
         
         sTK.Restart();
@@ -284,7 +283,7 @@ public class scrGameManager : MonoBehaviour
             gameLevelToLoad.Deserialize(serLevel);
             inReplay=true;
             inGame=false;
-            this.LoadNewLevel();
+            LoadNewLevel();
         }
         else
         {
@@ -295,7 +294,7 @@ public class scrGameManager : MonoBehaviour
             gameLevelToLoad = defaultGameLevelToLoad;
             inReplay=true;
             inGame=false;
-            this.LoadNewLevel();
+            LoadNewLevel();
         }
     }
 
@@ -303,11 +302,11 @@ public class scrGameManager : MonoBehaviour
     {
         inReplay=false;
         inGame=true;
-        this.LoadNewLevel();
+        LoadNewLevel();
         
         // record this level in playerpref incase the user quits the game
         // before completion, so the game can be recovered later
-        string pplayed = gameLevelToLoad.Serialize();
-        PlayerPrefs.SetString("lastPlayedGameLevel",pplayed);
+        string serLevel = gameLevelToLoad.Serialize();
+        PlayerPrefs.SetString("lastPlayedGameLevel",serLevel);
     }
 }

@@ -242,20 +242,20 @@ public class scrGameSetup : MonoBehaviour {
 			
 			// The total is the raw score plus both bonuses, then tripled when aim assist is off.
 			// For example, 12,000 + 2,500 + 1,000 = 15,500 with assist on, or 46,500 with it off.
-			int singleInt = scores[0] + accBon + timeBon;
+			int totalScore = scores[0] + accBon + timeBon;
 			
 			if (!useAim) {
-				singleInt = Mathf.RoundToInt(singleInt * 3);
+				totalScore = Mathf.RoundToInt(totalScore * 3);
 				singleAssistState.Text = "Aim Assist - Off";
 				singleAssistMultiple.Text = "x 3";
 			} else {
-				singleInt = Mathf.RoundToInt(singleInt * 1);
+				totalScore = Mathf.RoundToInt(totalScore * 1);
 				singleAssistState.Text = "Aim Assist - On";
 				singleAssistMultiple.Text = "x 1";
 			}
 			
 			
-			singleTotal.Text = FormatScore(singleInt);
+			singleTotal.Text = FormatScore(totalScore);
 			
 			//check high scores
 			
@@ -263,19 +263,19 @@ public class scrGameSetup : MonoBehaviour {
 				// The score is sent only on iPhone with Game Center available and signed in, and
 				// only for levels that have a leaderboard id.
 				if (Application.platform == RuntimePlatform.IPhonePlayer && GameCenterBinding.isGameCenterAvailable() && GameCenterBinding.isPlayerAuthenticated()) {
-					GameCenterBinding.reportScore(singleInt, gameData.levelGcId);
+					GameCenterBinding.reportScore(totalScore, gameData.levelGcId);
 				}
 			}
 			
-			if (singleInt > oldHighScore) {
+			if (totalScore > oldHighScore) {
 				singleNewHighScore.Hide(false);
-				PlayerPrefs.SetInt(singleKey + ".highscore0", singleInt);
+				PlayerPrefs.SetInt(singleKey + ".highscore0", totalScore);
 			} else {
 				singleNewHighScore.Hide(true);
 			}
 			
 			//award coins for the total score
-			int coinsEarned = singleInt / 1000;
+			int coinsEarned = totalScore / 1000;
 			singleCoins.Text = FormatScore(coinsEarned);
 			scrShopFramework.AddCoins(coinsEarned);
 			
@@ -485,8 +485,8 @@ public class scrGameSetup : MonoBehaviour {
 		
 		// ScrollPosition runs from 0 to 1 and is mapped to the item nearest the centre. For
 		// example, with 5 items a position of 0.5 gives index 2.
-		int lCount = Mathf.RoundToInt(levelListSingle.ScrollPosition*(levelListSingle.sceneItems.Length-1));
-		currGame = levelListSingle.sceneItems[lCount].gameObject.GetComponent(typeof(scrGameLevelData)) as scrGameLevelData;
+		int levelIndex = Mathf.RoundToInt(levelListSingle.ScrollPosition*(levelListSingle.sceneItems.Length-1));
+		currGame = levelListSingle.sceneItems[levelIndex].gameObject.GetComponent(typeof(scrGameLevelData)) as scrGameLevelData;
 		
 		if (currGame.gameData.locked == false) {
 			// The current weapon toggles are copied into the level data before it loads. The same
@@ -505,8 +505,8 @@ public class scrGameSetup : MonoBehaviour {
 	public void DoGameSetupMulti () {
 		currAsyncGame = null;
 		
-		int lCount = Mathf.RoundToInt(levelListMulti.ScrollPosition*(levelListMulti.sceneItems.Length-1));
-		currGame = levelListMulti.sceneItems[lCount].gameObject.GetComponent(typeof(scrGameLevelData)) as scrGameLevelData;
+		int levelIndex = Mathf.RoundToInt(levelListMulti.ScrollPosition*(levelListMulti.sceneItems.Length-1));
+		currGame = levelListMulti.sceneItems[levelIndex].gameObject.GetComponent(typeof(scrGameLevelData)) as scrGameLevelData;
 		
 		if (currGame.gameData.locked == false) {
 			currGame.gameData.raceSelections = new string[raceToggles.Length];
@@ -548,8 +548,8 @@ public class scrGameSetup : MonoBehaviour {
 	
 	public void DoGameSetupAsync () {
 		
-		int lCount = Mathf.RoundToInt(levelListAsync.ScrollPosition*(levelListAsync.sceneItems.Length-1));
-		currGame = levelListAsync.sceneItems[lCount].gameObject.GetComponent(typeof(scrGameLevelData)) as scrGameLevelData;
+		int levelIndex = Mathf.RoundToInt(levelListAsync.ScrollPosition*(levelListAsync.sceneItems.Length-1));
+		currGame = levelListAsync.sceneItems[levelIndex].gameObject.GetComponent(typeof(scrGameLevelData)) as scrGameLevelData;
 		
 		if (currGame.gameData.locked == false) {
 			currAsyncGame = currGame.gameObject.GetComponent<scrGameLevelAsyncData>();
@@ -575,7 +575,7 @@ public class scrGameSetup : MonoBehaviour {
 	public void CompleteGameSetupAsync (GameLevelAsyncData gData) {
 		//find the level object, do not set it to active yet
 		Debug.Log("trying to find: " + gData.levelToLoadObjectPath);
-		scrGameLevelAsyncData[] allChildren = base.gameObject.GetComponentsInChildren<scrGameLevelAsyncData>(true);
+		scrGameLevelAsyncData[] allChildren = gameObject.GetComponentsInChildren<scrGameLevelAsyncData>(true);
 		foreach (scrGameLevelAsyncData child in allChildren) {
 			if (gData.levelToLoadObjectPath.Contains(child.gameObject.name)) {
 				Debug.Log("found object: "+ child.gameObject.name);
@@ -609,8 +609,8 @@ public class scrGameSetup : MonoBehaviour {
 	//choose the campaign, forward to level list
 	public void ChooseCampaign() {
 		// The same centre-item mapping as the level lists. Locked campaigns are ignored.
-		int lCount = Mathf.RoundToInt(campaignList.ScrollPosition*(campaignList.sceneItems.Length-1));
-		currCampaign = campaignList.sceneItems[lCount].gameObject.GetComponent(typeof(scrCampaignData)) as scrCampaignData;
+		int campaignIndex = Mathf.RoundToInt(campaignList.ScrollPosition*(campaignList.sceneItems.Length-1));
+		currCampaign = campaignList.sceneItems[campaignIndex].gameObject.GetComponent(typeof(scrCampaignData)) as scrCampaignData;
 		
 		if (currCampaign.unlocked) {
 			
@@ -803,7 +803,7 @@ public class scrGameSetup : MonoBehaviour {
 	/// Returns null if nothing matches.
 	/// </summary>
 	private scrGameLevelData FindGameLevelObject(GameLevelData gld) {
-		scrGameLevelData[] allChildren = base.GetComponentsInChildren<scrGameLevelData>(true);
+		scrGameLevelData[] allChildren = GetComponentsInChildren<scrGameLevelData>(true);
 		foreach (scrGameLevelData child in allChildren) {
 			if (child.gameData.levelName == gld.levelName && child.gameData.levelToEnable == gld.levelToEnable) {
 				return child;
@@ -874,17 +874,17 @@ public class scrGameSetup : MonoBehaviour {
 		string retString = string.Empty;
 		
 		while (score > 0) {
-			int compute = score % 1000;
+			int group = score % 1000;
 			
 			// The leading group gets no comma and no zero padding.
 			if (score < 1000) {	//this is the last pass through
-				retString = compute + retString;
-			} else if (compute < 10) {
-				retString = ",00" + compute + retString;
-			} else if (compute < 100) {
-				retString = ",0" + compute + retString;
+				retString = group + retString;
+			} else if (group < 10) {
+				retString = ",00" + group + retString;
+			} else if (group < 100) {
+				retString = ",0" + group + retString;
 			} else {
-				retString = "," + compute + retString;
+				retString = "," + group + retString;
 			}
 			
 			score /= 1000;

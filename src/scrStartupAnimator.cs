@@ -34,8 +34,8 @@ public class scrStartupAnimator : MonoBehaviour {
             }
 
             int i = 0;
-            foreach(UIPanelManager ub in bringin) {
-                ub.BringIn(panels[i]);
+            foreach(UIPanelManager manager in bringin) {
+                manager.BringIn(panels[i]);
                 i++;
             }
 

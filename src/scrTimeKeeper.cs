@@ -398,7 +398,7 @@ public class scrTimeKeeper : MonoBehaviour {
                 f_gameTime += Time.deltaTime / Time.timeScale;
             }
             if(labelGameTime != null) {
-                labelGameTime.Text = this.FormatTime(f_gameTime);
+                labelGameTime.Text = FormatTime(f_gameTime);
             }
         }
         else {
