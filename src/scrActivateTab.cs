@@ -1,6 +1,4 @@
 using UnityEngine;
-using System.Xml.Xsl;
-using System.Xml.XPath;
 
 public class scrActivateTab : MonoBehaviour
 {

@@ -10,7 +10,7 @@ public class scrBoatWake : MonoBehaviour
 	
 	void Start()
 	{
-		this.transform.localScale=Vector3.zero;
+		transform.localScale=Vector3.zero;
 		currspeed=0.0f;
 		
 		sTK=FindObjectOfType(typeof(scrTimeKeeper)) as scrTimeKeeper;
@@ -23,7 +23,7 @@ public class scrBoatWake : MonoBehaviour
 		// Eases toward the target so the wake grows and shrinks smoothly instead of snapping.
 		currspeed=Mathf.Lerp(currspeed,pct,sTK.f_deltaTime);
 		
-		this.transform.localScale=new Vector3(currspeed,1.0f,currspeed);
+		transform.localScale=new Vector3(currspeed,1.0f,currspeed);
 		
 		wake["boatWake"].speed=currspeed*animspeed;
 	}

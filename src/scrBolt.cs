@@ -106,21 +106,21 @@ public class scrBolt : scrProjectile
 							{
 								if((scCrumbleCol = hit.gameObject.GetComponent("scrCrumble3") as scrCrumble3) != null)
 								{
-									int scu = scCrumbleCol.doCollision(power * multiplier, tower, tower.floater, puType);
-									if(scu>0)
+									int points = scCrumbleCol.doCollision(power * multiplier, tower, tower.floater, puType);
+									if(points>0)
 									{
 										if(tower==scCrumbleCol.tower)
 										{
-											scu = -scu / 2;
+											points = -points / 2;
 										}
 										else
 										{
-											scu = scu * 2;
+											points = points * 2;
 										}
-										scu = tower.AddPoints(scu, 0);
-										if(scu>0)
+										points = tower.AddPoints(points, 0);
+										if(points>0)
 										{
-					                    	tower.floater.NewScoreFloater(transform.position, scu, tower.orbitCam.gameCamera);
+					                    	tower.floater.NewScoreFloater(transform.position, points, tower.orbitCam.gameCamera);
 										}
 									}
 		                       		detonated = true;

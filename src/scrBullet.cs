@@ -36,15 +36,15 @@ public class scrBullet : scrProjectile
 	
 	void OnCollisionEnter(Collision other)
 	{
-		DoSomething(other.gameObject);
+		HandleContact(other.gameObject);
 	}
 
 	void OnTriggerEnter(Collider other)
 	{
-		DoSomething(other.gameObject);
+		HandleContact(other.gameObject);
 	}
 	
-	void DoSomething(GameObject other)
+	void HandleContact(GameObject other)
 	{
 		// Reset on each contact, so only this contact's hits count toward WeaponHit below.
 		didDetonate = false;

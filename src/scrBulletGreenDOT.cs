@@ -100,15 +100,15 @@ public class scrBulletGreenDOT : scrProjectile
 	
 	void OnCollisionEnter(Collision other)
 	{
-		DoSomething(other.gameObject);
+		HandleContact(other.gameObject);
 	}
 
 	void OnTriggerEnter(Collider other)
 	{
-		DoSomething(other.gameObject);
+		HandleContact(other.gameObject);
 	}
 	
-	void DoSomething(GameObject other)
+	void HandleContact(GameObject other)
 	{
 		didDetonate = false;
 		

@@ -54,9 +54,9 @@ public class scrBulletGreenDotWithMesh : scrProjectile
 
                 // Each tick rescans the radius, so units entering the patch later are hit too, and
                 // each collider rolls damageChance on its own.
-                Collider[] cArr = Physics.OverlapSphere(transform.position, damageRadius);
+                Collider[] colliders = Physics.OverlapSphere(transform.position, damageRadius);
                 scrCrumble3 crumb;
-                foreach(Collider c in cArr)
+                foreach(Collider c in colliders)
                 {
                     if (!c)
                         continue;
@@ -113,15 +113,15 @@ public class scrBulletGreenDotWithMesh : scrProjectile
 
 	void OnCollisionEnter(Collision other)
 	{
-        DoSomething(other.gameObject);
+        HandleContact(other.gameObject);
 	}
 
     void OnTriggerEnter(Collider other)
     {
-        DoSomething(other.gameObject);
+        HandleContact(other.gameObject);
     }
 
-    private void DoSomething(GameObject other)
+    private void HandleContact(GameObject other)
     {
         // Reset per contact so only this contact decides whether WeaponHit fires below.
         didDetonate = false;
@@ -173,7 +173,7 @@ public class scrBulletGreenDotWithMesh : scrProjectile
                 go.active = true;
                 go.particleEmitter.Emit(50);
 
-                float modTo = 1;
+                float multiplier = 1;
                 Vector3 v3Center = transform.position;
                 if (hitEffect != null)
                 {
@@ -183,7 +183,7 @@ public class scrBulletGreenDotWithMesh : scrProjectile
                     effect.TriggerEffect(gameObject);
                 }
 
-                Collider[] colliders = Physics.OverlapSphere(v3Center, explosionRadius * modTo);
+                Collider[] colliders = Physics.OverlapSphere(v3Center, explosionRadius * multiplier);
                 foreach (Collider c in colliders)
                 {
                     if (!c)
@@ -193,7 +193,7 @@ public class scrBulletGreenDotWithMesh : scrProjectile
                     {
                         // Blast damage uses the fixed power, while the direct hit above uses
                         // impact speed.
-                        int points = crumb.doCollision(power * modTo, tower, tower.floater, puType);
+                        int points = crumb.doCollision(power * multiplier, tower, tower.floater, puType);
                         if (points > 0)
                         {
                             if (tower == crumb.tower)

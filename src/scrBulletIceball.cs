@@ -40,15 +40,15 @@ public class scrBulletIceball : scrProjectile
 
 	void OnCollisionEnter(Collision other)
 	{
-		DoSomething(other.gameObject);
+		HandleContact(other.gameObject);
 	}
 
     void OnTriggerEnter(Collider other)
     {
-        DoSomething(other.gameObject);
+        HandleContact(other.gameObject);
     }
 
-    private void DoSomething(GameObject other)
+    private void HandleContact(GameObject other)
     {
         didDetonate = false;
         if (other.tag != "Player")
@@ -103,7 +103,7 @@ public class scrBulletIceball : scrProjectile
                 go.active = true;
                 go.particleEmitter.Emit(50);
 
-                float modTo = 1;
+                float multiplier = 1;
                 Vector3 v3Center = transform.position;
                 if (hitEffect != null)
                 {
@@ -113,7 +113,7 @@ public class scrBulletIceball : scrProjectile
                     effect.TriggerEffect(gameObject);
                 }
 
-                Collider[] colliders = Physics.OverlapSphere(v3Center, explosionRadius * modTo);
+                Collider[] colliders = Physics.OverlapSphere(v3Center, explosionRadius * multiplier);
                 foreach (Collider c in colliders)
                 {
                     if (!c)
@@ -121,7 +121,7 @@ public class scrBulletIceball : scrProjectile
 
                     if ((crumb = c.gameObject.GetComponent("scrCrumble3") as scrCrumble3) != null)
                     {
-                        int points = crumb.doCollision(power * modTo, tower, tower.floater, puType);
+                        int points = crumb.doCollision(power * multiplier, tower, tower.floater, puType);
                         if (points > 0)
                         {
                             if (tower == crumb.tower)
@@ -140,7 +140,7 @@ public class scrBulletIceball : scrProjectile
                     if (c.rigidbody)
                     {
                         // Upward modifier 3 lifts bodies as well as pushing them out.
-                        c.rigidbody.AddExplosionForce(power * modTo, v3Center, explosionRadius * modTo, 3);
+                        c.rigidbody.AddExplosionForce(power * multiplier, v3Center, explosionRadius * multiplier, 3);
                     }
                 }
 

@@ -14,7 +14,6 @@ public class scrBulletStunBall : scrProjectile
     public scrParticleEffectManager freezeEffect;
     public GameObject freezeMesh;
     public float freezeRadius, freezeDuration;
-    private float spinRot;
 
     void Start()
     {
@@ -39,15 +38,15 @@ public class scrBulletStunBall : scrProjectile
 
     void OnCollisionEnter(Collision other)
     {
-        DoSomething(other.gameObject);
+        HandleContact(other.gameObject);
     }
 
     void OnTriggerEnter(Collider other)
     {
-        DoSomething(other.gameObject);
+        HandleContact(other.gameObject);
     }
 
-    private void DoSomething(GameObject other)
+    private void HandleContact(GameObject other)
     {
         didDetonate = false;
         if (other.tag != "Player")
@@ -103,7 +102,7 @@ public class scrBulletStunBall : scrProjectile
                 go.active = true;
                 go.particleEmitter.Emit(50);
 
-                float modTo = 1;
+                float multiplier = 1;
                 Vector3 v3Center = transform.position;
                 if (hitEffect != null)
                 {
@@ -113,7 +112,7 @@ public class scrBulletStunBall : scrProjectile
                     effect.TriggerEffect(gameObject);
                 }
 
-                Collider[] colliders = Physics.OverlapSphere(v3Center, explosionRadius * modTo);
+                Collider[] colliders = Physics.OverlapSphere(v3Center, explosionRadius * multiplier);
                 foreach (Collider c in colliders)
                 {
                     if (!c)
@@ -121,7 +120,7 @@ public class scrBulletStunBall : scrProjectile
 
                     if ((crumb = c.gameObject.GetComponent("scrCrumble3") as scrCrumble3) != null)
                     {
-                        int points = crumb.doCollision(power * modTo, tower, tower.floater, puType);
+                        int points = crumb.doCollision(power * multiplier, tower, tower.floater, puType);
                         if (points > 0)
                         {
                             if (tower == crumb.tower)
@@ -140,7 +139,7 @@ public class scrBulletStunBall : scrProjectile
                     if (c.rigidbody)
                     {
                         // Upward modifier 3 lifts bodies as well as pushing them out.
-                        c.rigidbody.AddExplosionForce(power * modTo, v3Center, explosionRadius * modTo, 3);
+                        c.rigidbody.AddExplosionForce(power * multiplier, v3Center, explosionRadius * multiplier, 3);
                     }
                 }
 

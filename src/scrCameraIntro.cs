@@ -20,9 +20,7 @@ public class scrCameraIntro : MonoBehaviour
     public GameObject goSingle, goVersus1, goVersus2;
     public scrOrbitCameraController gameCameraController;
     public scrStreamSelector stream;
-    float fadeTime = 1.0f;
     bool inProgress;
-    bool swap;
     Camera camera1;
     Camera camera2;
     #endregion

@@ -18,12 +18,12 @@ public class scrGoldWeaponMaterialSwapper : MonoBehaviour {
 			// The materials property gives back an array, so the swapped slots only take effect
 			// once the array is assigned back below. Every index must be within the renderer's
 			// material count.
-			Material[] matObj = thisRenderer.materials;
+			Material[] materials = thisRenderer.materials;
 			foreach( int i in swapThisMaterialIndex) {
-				matObj[i] = toThisMaterial;
+				materials[i] = toThisMaterial;
 			}
 			
-			thisRenderer.materials = matObj;
+			thisRenderer.materials = materials;
 		}
 	}
 }

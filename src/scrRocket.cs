@@ -55,9 +55,6 @@ public class scrRocket : MonoBehaviour {
                 goalSlerpDelay -= Time.deltaTime;
             }
 
-            float fThrust = thrustDir.magnitude;
-            fThrust = Mathf.Lerp(fThrust, speed, Time.deltaTime * 2.0f);
-
             // Movement always uses speed, so the rocket travels at a constant rate whatever the
             // length of thrustDir.
             Vector3 newPos = myTransform.position + thrustDir.normalized * Time.deltaTime * speed;

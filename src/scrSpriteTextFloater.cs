@@ -56,15 +56,15 @@ public class scrSpriteTextFloater : MonoBehaviour {
     /// Clones this object as a template; the template itself is never moved or shown here.
     /// </summary>
     public void NewScoreFloater(Vector3 pos, int pts, Camera facing) {
-        GameObject _fScore = Instantiate(gameObject) as GameObject;
-        scrSpriteTextFloater _sF = _fScore.GetComponent<scrSpriteTextFloater>();
-        _sF.sprite.Text = FormatScore(pts);
-        _sF.sprite.renderCamera = facing;
+        GameObject floaterObject = Instantiate(gameObject) as GameObject;
+        scrSpriteTextFloater floater = floaterObject.GetComponent<scrSpriteTextFloater>();
+        floater.sprite.Text = FormatScore(pts);
+        floater.sprite.renderCamera = facing;
         // Lifts the text 2 to 3 units above the hit so several floaters overlap less.
-        _fScore.transform.position = pos + new Vector3(0, 2.0f + Random.value * 1.0f, 0);
+        floaterObject.transform.position = pos + new Vector3(0, 2.0f + Random.value * 1.0f, 0);
         // Points the text away from the camera along the view line so it faces the viewer.
-        _fScore.transform.forward = pos - facing.transform.position;
-        _fScore.active = true;
+        floaterObject.transform.forward = pos - facing.transform.position;
+        floaterObject.active = true;
     }
 
     private string FormatScore(int score) {

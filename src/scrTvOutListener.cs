@@ -2,23 +2,23 @@ using UnityEngine;
 
 public class scrTvOutListener : MonoBehaviour {
 
-	protected float cy;
-	protected float ch;
+	protected float viewportY;
+	protected float viewportHeight;
 	
 	public Camera[] cameras;
 	
 	// Use this for initialization
 	void Start () {
-		cameras = base.gameObject.GetComponentsInChildren<Camera>( true );
+		cameras = gameObject.GetComponentsInChildren<Camera>( true );
 		
 		if ( iPhoneSettings.generation == iPhoneGeneration.iPhone4 ||
 		     iPhoneSettings.generation == iPhoneGeneration.iPodTouch4Gen )
 		{
-			this.cy = 0.075f;
-			this.ch = 0.85f;
+			viewportY = 0.075f;
+			viewportHeight = 0.85f;
 		} else {
-			this.cy = 0.125f;
-			this.ch = 0.75f;
+			viewportY = 0.125f;
+			viewportHeight = 0.75f;
 		}		
 	}
 	
@@ -44,15 +44,15 @@ public class scrTvOutListener : MonoBehaviour {
 	void screenMirroringDidStartEvent() {
 		foreach ( Camera cam in cameras )
 		{
-			cam.fieldOfView *= this.ch;
-			cam.rect = new Rect( 0.0f, cy, 1.0f, ch );
+			cam.fieldOfView *= viewportHeight;
+			cam.rect = new Rect( 0.0f, viewportY, 1.0f, viewportHeight );
 		}
 	}
 	
 	void screenMirroringDidStopEvent() {
 		foreach ( Camera cam in cameras )
 		{
-			cam.fieldOfView /= this.ch;
+			cam.fieldOfView /= viewportHeight;
 			cam.rect = new Rect( 0.0f, 0.0f, 1.0f, 1.0f );
 		}
 	}

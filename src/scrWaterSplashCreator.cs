@@ -9,14 +9,14 @@ public class scrWaterSplashCreator : MonoBehaviour {
 	public int sfxIndex;
 
 	void OnCollisionEnter( Collision other ) {
-		DoSomething( other.gameObject );
+		HandleContact( other.gameObject );
 	}
 	
 	void OnTriggerEnter( Collider other ) {
-		DoSomething( other.gameObject );
+		HandleContact( other.gameObject );
 	}
 	
-	void DoSomething( GameObject other ) 
+	void HandleContact( GameObject other ) 
 	{
 		if ( other.tag == tagString ) {
 			scrParticleEffect effect = waterSplashEffect.GetFreeEffect();
