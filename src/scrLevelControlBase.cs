@@ -10,7 +10,7 @@ public class scrLevelControlBase : MonoBehaviour {
 	public scrBoatWakeFake[] boats;
 	
 	protected List<Object> standing = new List<Object>();
-	protected int removedUnnamed;
+	protected int removedWithoutPatrol;
 	
 	void Awake() {
 		foreach (Interaction_Patrol unit in units) {
@@ -24,7 +24,7 @@ public class scrLevelControlBase : MonoBehaviour {
 	}
 	
 	public int UnitsLeft() {
-		return Mathf.Max(0, standing.Count - removedUnnamed);
+		return Mathf.Max(0, standing.Count - removedWithoutPatrol);
 	}
 	
 	public void UnitDied(Interaction_Patrol unit) {
@@ -43,7 +43,7 @@ public class scrLevelControlBase : MonoBehaviour {
 	/// A unit without a patrol left the level.
 	/// </summary>
 	public void UnitRemoved() {
-		removedUnnamed++;
+		removedWithoutPatrol++;
 	}
 	
 	public void UnitChanged(Interaction_Patrol unit) {

@@ -9,13 +9,12 @@ public class scrGameLevelAsyncManager : MonoBehaviour
 	public GameLevelAsyncData heldMatch;
 
 	protected static bool asyncActive;
-	protected static bool gameBegun;
 	protected static bool shotInProgress;
 	protected static bool matchInProgress;
 
 	void Awake()
 	{
-		asyncActive = gameBegun = shotInProgress = matchInProgress = false;
+		asyncActive = shotInProgress = matchInProgress = false;
 	}
 
 	public static bool IsAsyncActive() { return asyncActive; }
@@ -24,12 +23,11 @@ public class scrGameLevelAsyncManager : MonoBehaviour
 
 	public static void SetGameBegun()
 	{
-		gameBegun = true;
 	}
 
 	public static void SetAsyncExited()
 	{
-		asyncActive = gameBegun = shotInProgress = matchInProgress = false;
+		asyncActive = shotInProgress = matchInProgress = false;
 	}
 
 	public void StartAsyncGame(scrGameLevelAsyncData level)

@@ -404,11 +404,11 @@ namespace UnityEngine
 				&& t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
-		static IEnumerable<FieldInfo> Fields(Type type, bool all)
+		static IEnumerable<FieldInfo> Fields(Type type)
 		{
 			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || all || IsEngine(t))) yield return f;
+					if (!f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || IsEngine(t))) yield return f;
 		}
 
 		/// <summary>Null strings become "", null arrays empty ones, and [Serializable] classes (and the
@@ -418,7 +418,7 @@ namespace UnityEngine
 		static void Defaults(object o, int depth)
 		{
 			if (depth > 7) return;
-			foreach (FieldInfo f in Fields(o.GetType(), false))
+			foreach (FieldInfo f in Fields(o.GetType()))
 			{
 				if (IsEngine(f.DeclaringType)) continue;
 				Type ft = f.FieldType;
@@ -447,7 +447,7 @@ namespace UnityEngine
 		/// engine's own components.</summary>
 		internal static void Copy(object from, object to, Dictionary<object, object> map)
 		{
-			foreach (FieldInfo f in Fields(from.GetType(), false)) f.SetValue(to, Value(f.GetValue(from), map, 0));
+			foreach (FieldInfo f in Fields(from.GetType())) f.SetValue(to, Value(f.GetValue(from), map, 0));
 		}
 
 		static object Value(object v, Dictionary<object, object> map, int depth)
@@ -464,7 +464,7 @@ namespace UnityEngine
 			}
 			if (!IsSerializableClass(v.GetType()) || depth > 7) return v;
 			object o = Activator.CreateInstance(v.GetType(), true);
-			foreach (FieldInfo f in Fields(v.GetType(), false)) f.SetValue(o, Value(f.GetValue(v), map, depth + 1));
+			foreach (FieldInfo f in Fields(v.GetType())) f.SetValue(o, Value(f.GetValue(v), map, depth + 1));
 			return o;
 		}
 	}
