@@ -59,7 +59,7 @@ public static class Scenes
 		return panel;
 	}
 
-	static scrPanelControl Control(Transform parent, string name, UIPanelManager manager, UIPanel panel)
+	static btnPanelControl Control(Transform parent, string name, UIPanelManager manager, UIPanel panel)
 	{
 		btnPanelControl control = Add<btnPanelControl>(parent, name);
 		control.panelManager = manager;
@@ -161,10 +161,10 @@ public static class Scenes
 
 	static Animation IntroCamera(Transform parent, string name)
 	{
-		Animation clip = Make(parent, name, typeof(Camera), typeof(Animation)).GetComponent<Animation>();
-		clip.AddClip(new AnimationClip { name = "fly", length = 4f }, "fly");
-		clip.gameObject.active = false;
-		return clip;
+		Animation animation = Make(parent, name, typeof(Camera), typeof(Animation)).GetComponent<Animation>();
+		animation.AddClip(new AnimationClip { name = "fly", length = 4f }, "fly");
+		animation.gameObject.active = false;
+		return animation;
 	}
 
 	/// <summary>The main scene: managers, cameras, audio and every menu, under one object that is kept
@@ -202,7 +202,7 @@ public static class Scenes
 		setup.realmMenu = Panel("Realm Menu");
 		campaignMenu = Panel("Campaigns");
 		campaignList = setup.campaignList = Add<UIScrollList>(campaignMenu.transform, "List");
-		campaignsButton = (btnPanelControl)Control(playerMenu.transform, "Campaigns", menus, campaignMenu);
+		campaignsButton = Control(playerMenu.transform, "Campaigns", menus, campaignMenu);
 		Control(playerMenuIpad.transform, "Campaigns", menus, campaignMenu);
 
 		levelList = setup.levelListSingle = LevelList("Campaign1_Levels");

@@ -23,15 +23,15 @@ public abstract class GameTest
 	}
 
 	/// <summary>Boots, opens the free campaign and starts the level at that place in its list; with
-	/// briefing the match starts too.</summary>
-	protected static scrGameLevelLayout StartLevel(int index, bool briefing = true)
+	/// startMatch it pages through the briefing and the match starts too.</summary>
+	protected static scrGameLevelLayout StartLevel(int index, bool startMatch = true)
 	{
 		Boot();
 		Scenes.setup.ChooseCampaign();
 		Scenes.levelList.ScrollPosition = index;
 		Scenes.setup.DoGameSetupSingle();
 		EngineHost.Run(0.5f);
-		while (briefing && Scenes.briefing.gameObject.active) Scenes.setup.NextLevelDescription();
+		while (startMatch && Scenes.briefing.gameObject.active) Scenes.setup.NextLevelDescription();
 		return Scenes.gameManager.GetCurrentLevelLayout();
 	}
 

@@ -183,8 +183,7 @@ public class HudTests : GameTest
 	[Fact]
 	public void TvOutShrinksTheCamerasWhileMirroringAndRestoresThem()
 	{
-		scrTvOutListener tv;
-		Camera cam = Mirrored(out tv);
+		Camera cam = Mirrored(out _);
 		Assert.Equal(45f, cam.fieldOfView, 3);
 		Assert.Equal(new Rect(0f, 0.125f, 1f, 0.75f), cam.rect);
 		EtceteraTwoManager.RaiseMirroringStopped();

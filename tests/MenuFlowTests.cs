@@ -104,7 +104,7 @@ public class MenuFlowTests : GameTest
 		scrCacheStreamingSceneAssetBundle.areAssetsCached = true;
 		EngineHost.Run(0.5f);
 		scrGameLevelLayout layout = Scenes.gameManager.GetCurrentLevelLayout();
-		Assert.Equal("Castle", Application.loadedLevelName);
+		Assert.Equal(Scenes.LevelScene, Application.loadedLevelName);
 		Assert.Equal("Level 1", layout.name);
 		Assert.True(layout.teams[0].gameObject.active);
 		Assert.True(Scenes.gameManager.IsInReplay());
@@ -212,7 +212,7 @@ public class MenuFlowTests : GameTest
 	[Fact]
 	public void LevelButtonsShowHighscoreAndStarsAndStartTheirGame()
 	{
-		string key = "Castle".GetHashCode() + "." + "Level 1".GetHashCode();
+		string key = Scenes.LevelScene.GetHashCode() + "." + "Level 1".GetHashCode();
 		PlayerPrefs.SetInt(key + ".highscore0", 1002050);
 		PlayerPrefs.SetInt(key + ".stars0", 2);
 		Boot();

@@ -5,7 +5,7 @@ using Object = UnityEngine.Object;
 
 public class PlayTests : GameTest
 {
-	const float F = 1f / 30f;
+	const float Frame = 1f / 30f;
 	scrTowerBehaviour home, foe;
 	scrCatapultBehaviour gun;
 
@@ -156,7 +156,7 @@ public class PlayTests : GameTest
 		Vector3 at = level.teams[1].GetComponentInChildren<scrCrumble3>().transform.position;
 		level.teams[0].control.SetTarget(at, true);
 		scrSpriteTextFloater f = null;
-		while (f == null) { EngineHost.Step(F); f = Object.FindObjectOfType(typeof(scrSpriteTextFloater)) as scrSpriteTextFloater; }
+		while (f == null) { EngineHost.Step(Frame); f = Object.FindObjectOfType(typeof(scrSpriteTextFloater)) as scrSpriteTextFloater; }
 		float y = f.transform.position.y, scale = Time.timeScale;
 		Assert.Equal("20", f.sprite.Text);
 		Assert.InRange(y, at.y + 1.5f, at.y + 3.5f);
@@ -346,7 +346,8 @@ public class PlayTests : GameTest
 			mech = Scenes.Add<scrMangaMechControl>(null, "Mech");
 			Free(Box<Rigidbody>(null, "Shield", 0f)).gameObject.tag = "BouncySurface";
 			BoxCollider target = Box<BoxCollider>(null, "Target", 10f, 4f);
-			Free(target).GetComponent<BoxCollider>().size = Vector3.one * 3f;
+			Free(target);
+			target.size = Vector3.one * 3f;
 			mech.target = target.transform;
 			scrRocket r = Box<scrRocket>(null, "Rocket", 0f, 0f);
 			r.explosionEmitter = EngineHost.MakePrefab(new GameObject("Boom", typeof(ParticleEmitter))).particleEmitter;
@@ -513,7 +514,7 @@ public class PlayTests : GameTest
 			zone.enemyTag = "Enemy";
 			zone.levelController = level;
 		});
-		EngineHost.Step(F);
+		EngineHost.Step(Frame);
 		Interaction_Patrol[] knights = Array.FindAll((Interaction_Patrol[])Object.FindObjectsOfType(typeof(Interaction_Patrol)), u => u.name == "Knight(Clone)");
 		Assert.Equal(2, knights.Length);
 		Assert.All(knights, k => Assert.Equal(level, k.m_controlBase));
@@ -535,7 +536,7 @@ public class PlayTests : GameTest
 				zone.enemyTag = "Enemy";
 			}
 		});
-		EngineHost.Step(F);
+		EngineHost.Step(Frame);
 		Assert.Equal(new[] { 0, 0, 0, 3 }, Array.ConvertAll(u, Lives));
 	}
 
@@ -598,7 +599,7 @@ public class PlayTests : GameTest
 		{
 			Assert.False(zone.animObject.IsPlaying("open"));
 			v.active = true;
-			EngineHost.Step(F);
+			EngineHost.Step(Frame);
 		}
 		Assert.True(zone.animObject.IsPlaying("open"));
 	}
@@ -618,10 +619,10 @@ public class PlayTests : GameTest
 			stone.tag = "Stone";
 			stone.active = false;
 		});
-		EngineHost.Step(F);
+		EngineHost.Step(Frame);
 		Assert.False(splash.gameObject.active);
 		stone.active = true;
-		EngineHost.Step(F);
+		EngineHost.Step(Frame);
 		Assert.Equal(stone.transform.position, splash.transform.position);
 		Assert.Equal(30, splash.gameObject.particleEmitter.particleCount);
 	}
@@ -667,11 +668,11 @@ public class PlayTests : GameTest
 			level.boats = new[] { boat };
 		});
 		Assert.Equal(7.5f, boat.target["walk"].time);
-		EngineHost.Step(F);
+		EngineHost.Step(Frame);
 		for (int i = 0; i < 51; i++)
 		{
 			boat.boat.transform.position += Vector3.right * 0.5f;
-			EngineHost.Step(F);
+			EngineHost.Step(Frame);
 		}
 		Assert.True(boat.gameObject.active);
 		Assert.Equal(1, level.UnitsLeft());
@@ -746,7 +747,7 @@ public class PlayTests : GameTest
 		Assert.True(layout.transform.Find("Module(Clone)").gameObject.active);
 		Assert.False(Scenes.loadingScreen.active);
 		layout.Activate(gld);
-		EngineHost.Step(F);
+		EngineHost.Step(Frame);
 		Assert.Single(Array.FindAll(layout.GetComponentsInChildren<Transform>(true), t => t.name == "Module(Clone)"));
 		Assert.Equal(pick, gld.chosenRandomLayouts[0]);
 		Assert.Equal(new[] { team.layouts[pick] }, Array.FindAll(team.layouts, l => l.active));

@@ -20,7 +20,7 @@ public class ScoreScreenTests : GameTest
 
 	static string Key(string layout)
 	{
-		return "Castle".GetHashCode() + "." + layout.GetHashCode();
+		return Scenes.LevelScene.GetHashCode() + "." + layout.GetHashCode();
 	}
 
 	[Fact]
