@@ -39,4 +39,10 @@ public abstract class GameTest
 	{
 		return parent.transform.Find(path).GetComponent<SpriteText>().Text;
 	}
+
+	/// <summary>The settings key of a level of the level scene, as the game stores its highscore and stars.</summary>
+	protected static string Key(string layout)
+	{
+		return Scenes.LevelScene.GetHashCode() + "." + layout.GetHashCode();
+	}
 }

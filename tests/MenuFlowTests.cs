@@ -212,7 +212,7 @@ public class MenuFlowTests : GameTest
 	[Fact]
 	public void LevelButtonsShowHighscoreAndStarsAndStartTheirGame()
 	{
-		string key = Scenes.LevelScene.GetHashCode() + "." + "Level 1".GetHashCode();
+		string key = Key("Level 1");
 		PlayerPrefs.SetInt(key + ".highscore0", 1002050);
 		PlayerPrefs.SetInt(key + ".stars0", 2);
 		Boot();

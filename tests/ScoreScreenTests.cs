@@ -18,11 +18,6 @@ public class ScoreScreenTests : GameTest
 		return Scenes.scoreSingle.transform.Find("player/starSprite" + star).localScale == Vector3.one;
 	}
 
-	static string Key(string layout)
-	{
-		return Scenes.LevelScene.GetHashCode() + "." + layout.GetHashCode();
-	}
-
 	[Fact]
 	public void LastShotEndsTheMatchIntoTheScoreScreenThenSlowMotionEnds()
 	{
